@@ -1,0 +1,23 @@
+namespace Ixtelin.Synapse3.ElsaControls
+{
+    /// <summary>
+    /// Enum representing each type of Control for lighting effects
+    /// </summary>
+    enum Controls
+    {
+        ComboBoxEffects,
+        FirstColorStack, ColorPicker1,
+        SecondColorStack, ColorPicker2,
+        DisplayCheckBox,
+        WavesStack, WaveToggle,
+        SliderStack,
+        DurationSlider,
+        ScreenRegionStack,
+        ListBoxSelectionPreset,
+        ColorBoostStack,
+        SpeedSpinner,
+        RainbowColorStack,
+        AudioMeterColorPicker,
+        WheelStack, WheelToggle
+    }
+}
