@@ -136,8 +136,8 @@ namespace Ixtelin.Synapse3.ElsaControls
             _navigationStore = NavigationStore.GetInstance;
             _lightingStore = LightingStore.GetInstance;
             _profileStore = ProfileStore.GetInstance;
-            // Every region gets its own preset collection bound to its own list. _presets ends up
-            // pointing at the fan region's collection, the last one built.
+            // Every region gets its own preset collection bound to its own list. The Ambient
+            // selection points _presets at the collection of its region before using it.
             PopulatePresets(GlobalRegionIndex);
             PopulatePresets(PumpRegionIndex);
             PopulatePresets(FanRegionIndex);
@@ -752,6 +752,26 @@ namespace Ixtelin.Synapse3.ElsaControls
                 }
                 else if (value == UtilityFunctions.GetLocalizedValue(EffectType.Reactive))
                 {
+                    SetEnabledColorPickers(true, regionIndex);
+                    ((FrameworkElement)controls[Controls.FirstColorStack]).Visibility = Visibility.Visible;
+                    ((FrameworkElement)controls[Controls.SliderStack]).Visibility = Visibility.Visible;
+                    if ((effect != null) && (selectedEffects[regionIndex] == ((ComboBox)sender).SelectedValue.ToString()))
+                    {
+                        UpdateColorPicker(effect, effect.Colors[0], regionIndex, 1);
+                        AssignValueDuration(effect.Duration, (Slider)controls[Controls.DurationSlider]);
+                    }
+                    else
+                    {
+                        effect = new Contract.LightingEffectsLib.LightingEffects
+                        {
+                            Effect = EffectType.Reactive.ToString().ToLower(CultureInfo.InvariantCulture)
+                        };
+                        effect.Colors.Clear();
+                        effect.Colors.Add(new RzColor());
+                        UpdateColorPicker(effect, defaults.Reactive_Color, regionIndex, 1);
+                        ((Slider)controls[Controls.DurationSlider]).Value = defaults.Reactive_Duration;
+                        AssignDuration(effect, ((Slider)controls[Controls.DurationSlider]).Value.ToString(CultureInfo.InvariantCulture));
+                    }
                 }
                 else if (value == UtilityFunctions.GetLocalizedValue(EffectType.Starlight))
                 {
@@ -840,6 +860,7 @@ namespace Ixtelin.Synapse3.ElsaControls
                 else if (value == UtilityFunctions.GetLocalizedValue(EffectType.Ambient))
                 {
                     ((FrameworkElement)controls[Controls.ScreenRegionStack]).Visibility = Visibility.Visible;
+                    _presets = (ObservableCollection<SelectionPreset>)((ListBox)controls[Controls.ListBoxSelectionPreset]).ItemsSource;
                     // Ambient restores the preset whose area equals the stored rectangle. A
                     // rectangle that matches no preset leaves the list with no selection.
                     if ((effect != null) && (selectedEffects[regionIndex] == ((ComboBox)sender).SelectedValue.ToString()))
@@ -1243,9 +1264,9 @@ namespace Ixtelin.Synapse3.ElsaControls
         private void SetCheckedWheelToggle(Contract.LightingEffectsLib.LightingEffects effect, bool? isChecked,int regionIndex)
         {
             var controls = controlDictionary.GetControlDictionary(regionIndex);
-            ((ToggleButton)controls[Controls.WheelToggle]).Checked -= WaveToggle_Checked;
+            ((ToggleButton)controls[Controls.WheelToggle]).Checked -= WheelToggle_Checked;
             ((ToggleButton)controls[Controls.WheelToggle]).IsChecked = isChecked;
-            ((ToggleButton)controls[Controls.WheelToggle]).Checked += WaveToggle_Checked;
+            ((ToggleButton)controls[Controls.WheelToggle]).Checked += WheelToggle_Checked;
             ((ToggleButton)controls[Controls.WheelToggle]).IsEnabled = false;
 
             effect.Direction = isChecked != null && isChecked.Value ? "anticlock" : "clock";
@@ -1400,7 +1421,10 @@ namespace Ixtelin.Synapse3.ElsaControls
                     if (sender is ListBox selection)
                     {
                         if (selection.SelectedItem is SelectionPreset selectedItem)
+                        {
                             effect.ScreenRect = selectedItem.Area;
+                            defaults.Ambient_Type = selectedItem.Type;
+                        }
                     }
                     SaveUserDefaults();
                     // Programmatic refreshes pass a null e; only a real selection sends the new
@@ -1578,8 +1602,23 @@ namespace Ixtelin.Synapse3.ElsaControls
             }
         }
 
+        /// <summary>
+        /// Writes the remembered choices back to the file the constructor reads them from.
+        /// </summary>
         private void SaveUserDefaults()
         {
+            try
+            {
+                System.Xml.Serialization.XmlSerializer serializer = new System.Xml.Serialization.XmlSerializer(defaults.GetType());
+                using (System.Xml.XmlWriter writer = System.Xml.XmlWriter.Create(UtilityFunctions.GetUISettingsPath() + "\\QuickEffectUserValues.xml", new System.Xml.XmlWriterSettings { Indent = true }))
+                {
+                    serializer.Serialize(writer, defaults);
+                }
+            }
+            catch (Exception ex)
+            {
+                RzLogger.WriteLogs("Device Name: " + ApplicationSetting.GetApplicationSettingInstance().CurrentDevice.Name + Environment.NewLine + "Message: " + Environment.NewLine + ex.Message);
+            }
         }
     }
 }
