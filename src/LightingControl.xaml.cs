@@ -51,15 +51,34 @@ namespace Ixtelin.Synapse3.ElsaControls
             _profileStore = ProfileStore.GetInstance;
             _navigationStore = NavigationStore.GetInstance;
             this.DataContextChanged += LightingControl_DataContextChanged;
+            this.Loaded += LightingControl_Loaded;
             this.Unloaded += LightingControl_Unloaded;
+            SetLanguageDictionary();
         }
 
+        /// <summary>
+        /// Stops watching idle time and the display while the control is not shown.
+        /// </summary>
         private void LightingControl_Unloaded(object sender, RoutedEventArgs e)
         {
+            dispatcherTimer?.Stop();
+            PowerManager.IsMonitorOnChanged -= MonitorOnChanged;
         }
 
+        /// <summary>
+        /// Starts polling idle time every second and watching the display while the control is
+        /// shown.
+        /// </summary>
         private void LightingControl_Loaded(object sender, RoutedEventArgs e)
         {
+            if (dispatcherTimer == null)
+            {
+                dispatcherTimer = new DispatcherTimer { Interval = TimeSpan.FromSeconds(1) };
+                dispatcherTimer.Tick += dispatcherTimer_Tick;
+            }
+            dispatcherTimer.Start();
+            PowerManager.IsMonitorOnChanged -= MonitorOnChanged;
+            PowerManager.IsMonitorOnChanged += MonitorOnChanged;
         }
         
         public void OnLoad()
@@ -268,6 +287,7 @@ namespace Ixtelin.Synapse3.ElsaControls
                 {
                     isIdleEnabled.Visibility = System.Windows.Visibility.Collapsed;
                     IdleSlider.Visibility = System.Windows.Visibility.Collapsed;
+                    UpdateTooltip();
                 });
 
                 if (ApplicationSetting.GetApplicationSettingInstance().IsBasicMode)
