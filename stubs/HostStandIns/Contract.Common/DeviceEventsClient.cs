@@ -1,5 +1,5 @@
-// Stand-in for the device service's event client. The service raises these events; the stand-in
-// has no service behind it, so they are raised only by whoever plays the service.
+// Stand-in for the device service's event client. The service raises these events; no service
+// stands behind the stand-in, so they never fire here.
 using System;
 
 namespace Contract.Common
