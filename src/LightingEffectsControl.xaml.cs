@@ -769,7 +769,9 @@ namespace Ixtelin.Synapse3.ElsaControls
                         effect.Colors.Clear();
                         effect.Colors.Add(new RzColor());
                         UpdateColorPicker(effect, defaults.Reactive_Color, regionIndex, 1);
+                        ((Slider)controls[Controls.DurationSlider]).ValueChanged -= ReactiveDurationSlider_ValueChanged;
                         ((Slider)controls[Controls.DurationSlider]).Value = defaults.Reactive_Duration;
+                        ((Slider)controls[Controls.DurationSlider]).ValueChanged += ReactiveDurationSlider_ValueChanged;
                         AssignDuration(effect, ((Slider)controls[Controls.DurationSlider]).Value.ToString(CultureInfo.InvariantCulture));
                     }
                 }
@@ -798,7 +800,9 @@ namespace Ixtelin.Synapse3.ElsaControls
                         effect.Colors.Add(ColorToRzColor(defaults.Starlight_Color1));
                         effect.Colors.Add(ColorToRzColor(defaults.Starlight_Color2));
                         UpdateColorPickerList(effect, regionIndex);
+                        ((Slider)controls[Controls.DurationSlider]).ValueChanged -= ReactiveDurationSlider_ValueChanged;
                         ((Slider)controls[Controls.DurationSlider]).Value = defaults.Starlight_Duration;
+                        ((Slider)controls[Controls.DurationSlider]).ValueChanged += ReactiveDurationSlider_ValueChanged;
                         AssignDuration(effect, ((Slider)controls[Controls.DurationSlider]).Value.ToString(CultureInfo.InvariantCulture));
                         SetCheckedDisplayCheckBox(effect, defaults.Starlight_IsRandom, regionIndex);
                         var getIsChecked = ((CheckBox)controls[Controls.DisplayCheckBox]).IsChecked;
@@ -873,6 +877,7 @@ namespace Ixtelin.Synapse3.ElsaControls
                         {
                             Effect = EffectType.Ambient.ToString().ToLower()
                         };
+                        ((ListBox)controls[Controls.ListBoxSelectionPreset]).SelectionChanged -= ListBoxSelectionPreset_SelectionChanged;
                         ((ListBox)controls[Controls.ListBoxSelectionPreset]).SelectedItem = _presets.FirstOrDefault(x => x.Type.Equals(defaults.Ambient_Type));
 
                         if (((ListBox)controls[Controls.ListBoxSelectionPreset]).SelectedItem != null)
@@ -885,6 +890,7 @@ namespace Ixtelin.Synapse3.ElsaControls
                             ((ListBox)controls[Controls.ListBoxSelectionPreset]).SelectedItem = _presets.FirstOrDefault();
                             effect.ScreenRect = _presets.FirstOrDefault()?.Area;
                         }
+                        ((ListBox)controls[Controls.ListBoxSelectionPreset]).SelectionChanged += ListBoxSelectionPreset_SelectionChanged;
                     }
                 }
                 else if (value == UtilityFunctions.GetLocalizedValue(EffectType.AudioMeter))
@@ -894,6 +900,7 @@ namespace Ixtelin.Synapse3.ElsaControls
                     if (_deviceInstance.ShowRainbowColor)
                     {
                         ((FrameworkElement)controls[Controls.RainbowColorStack]).Visibility = Visibility.Visible;
+                        ((CustomColorPicker)controls[Controls.AudioMeterColorPicker]).ShowTransparent = true;
                         if ((effect != null) && (selectedEffects[regionIndex] == ((ComboBox)sender).SelectedValue.ToString()))
                         {
                             // The inverse of the rainbow mapping: an effect holding exactly seven
@@ -948,7 +955,9 @@ namespace Ixtelin.Synapse3.ElsaControls
                         {
                             Effect = EffectType.Wheel.ToString().ToLower()
                         };
+                        ((ToggleButton)controls[Controls.WheelToggle]).Checked -= WheelToggle_Checked;
                         ((ToggleButton)controls[Controls.WheelToggle]).IsChecked = defaults.Wheel_Check;
+                        ((ToggleButton)controls[Controls.WheelToggle]).Checked += WheelToggle_Checked;
                         SetCheckedWheelToggle(effect, defaults.Wheel_Check, regionIndex);
                         var toggleIsChecked = ((ToggleButton)controls[Controls.WheelToggle]).IsChecked;
                         effect.Direction = (toggleIsChecked != null && toggleIsChecked == true) ? "anticlock" : "clock";
@@ -1190,6 +1199,9 @@ namespace Ixtelin.Synapse3.ElsaControls
         private void WaveToggle_Checked(object sender, RoutedEventArgs e)
         {
             int regionIndex = GetRegionIndex((ToggleButton)sender);
+            // A pick in any region clears directionType, so it is worked out again from the device.
+            if (String.IsNullOrEmpty(directionType))
+                SetWaveDirectionToggle(regionIndex);
             var controls = controlDictionary.GetControlDictionary(regionIndex);
             Contract.LightingEffectsLib.LightingEffects effect = regionEffects[regionIndex];
             try
