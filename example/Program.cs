@@ -1,6 +1,7 @@
 // Example host: plays the host program's part for the controls, and no more. WPF runs on Windows
 // only, so it starts there alone.
 using Contract.Common;
+using Contract.LedPowerSettingsLib;
 using Contract.LightingEffectsLib;
 using DynamicTabMenuControl;
 using Ixtelin.Synapse3.Common;
@@ -50,8 +51,13 @@ namespace Ixtelin.Synapse3.ElsaControls.Example
                 WaveDirection = WaveDirection.LeftRight
             };
             ProfileStore.GetInstance.SelectedProfile = new ProfileControllerClient().GetActiveProfileByDeviceHandle(cooler.Handle);
-            LightingStore.GetInstance.LightPacs.Add(new LightingEffects { Guid = Guid.NewGuid(), Effect = "custom" });
-            LightingStore.GetInstance.LightPacs.Add(new LightingEffects { Guid = Guid.NewGuid(), Effect = "custom" });
+            LightingStore.GetInstance.LightPacs.Add(new LightingEffects { Guid = Guid.NewGuid(), Effect = "custom", Name = "Evening" });
+            LightingStore.GetInstance.LightPacs.Add(new LightingEffects { Guid = Guid.NewGuid(), Effect = "custom", Name = "Match" });
+            // A first run, with one app driving the lighting, and the cooler's power settings as
+            // the service holds them from an earlier session (idle time in seconds).
+            settings.IsAdvanceLightingTutorial = true;
+            ChromaSDKClient.RunningApps.Add("Racing game");
+            new LedPowerSettingsClient().Set(new LedPowerSettings { Device = UtilityFunctions.ConvertDevice(cooler), DisplayState = 1, IdleState = 1, IdleStateValue = 120 });
 
             // The device page: lighting, cooling and monitor tabs.
             var lightingViewModel = new DeviceLightingViewModel();
@@ -67,7 +73,14 @@ namespace Ixtelin.Synapse3.ElsaControls.Example
             page.Items.Add(new TabItem { Header = "Cooling", Content = new FanPumpModeControl { DataContext = curve } });
             page.Items.Add(new TabItem { Header = "Monitor", Content = new StackPanel { Children = { new HardwareMonitorControl(), new BrightnessControl() } } });
 
-            var tabMenu = new TabMenu { DataContext = new TabMenuVM() };
+            // The host's modules in its tab menu; home is shown.
+            var tabMenuVM = new TabMenuVM();
+            foreach (string code in new[] { "SYNAPSE", Constants.IXTELIN_CHROMA_MODULE, Constants.IXTELIN_CHROMABROADCASTER_MODULE })
+            {
+                tabMenuVM.GetAllPlugins.Add(new PluginModel { Name = code, PluginCode = code, Type = code });
+            }
+            tabMenuVM.CurentPlugin = tabMenuVM.GetAllPlugins[0];
+            var tabMenu = new TabMenu { DataContext = tabMenuVM };
             var pluginContent = new ContentControl { Content = page };
             var root = new DockPanel();
             DockPanel.SetDock(tabMenu, Dock.Top);
@@ -78,12 +91,12 @@ namespace Ixtelin.Synapse3.ElsaControls.Example
             window.RegisterName("MainTabMenu", tabMenu);
             window.RegisterName("pluginContent", pluginContent);
 
-            // What the host does when the page is shown: load the controls, then hand them the
-            // device's lighting model, which makes both load the device.
+            // What the host does: load the controls as it builds the page, then, once the page is
+            // shown, hand them the device's lighting model, which makes both load the device.
+            combined.OnLoad();
+            lighting.OnLoad();
             window.Loaded += (sender, e) =>
             {
-                combined.OnLoad();
-                lighting.OnLoad();
                 lightingViewModel.LightingModel = new LightingModel
                 {
                     GlobalQuickEffects = new LightingEffects { Effect = "breathing", Colors = { new RzColor { Green = 255 }, new RzColor { Red = 255 } } },

@@ -1,5 +1,5 @@
-// Stand-in for the lighting SDK service's client. No app drives the lighting through the SDK
-// beside the stand-in host, so the list of running apps is empty.
+// Stand-in for the lighting SDK service's client: it answers with the names of the apps that
+// drive the lighting through the SDK, which whoever plays the system sets.
 using System;
 using System.Collections.Generic;
 
@@ -10,9 +10,14 @@ namespace Contract.Common
         /// <summary>
         /// Names of the apps that currently drive the lighting through the SDK.
         /// </summary>
+        public static List<string> RunningApps { get; } = new List<string>();
+
         public List<string> GetRunningChromaApps()
         {
-            return new List<string>();
+            lock (RunningApps)
+            {
+                return new List<string>(RunningApps);
+            }
         }
 
         public void Dispose()

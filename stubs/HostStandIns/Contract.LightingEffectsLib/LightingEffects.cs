@@ -23,6 +23,11 @@ namespace Contract.LightingEffectsLib
         public Guid Guid { get; set; }
 
         /// <summary>
+        /// A light pac's name.
+        /// </summary>
+        public string Name { get; set; }
+
+        /// <summary>
         /// A copy with lists and colours of its own, so changing the copy leaves this effect as it is.
         /// </summary>
         public LightingEffects Clone()
