@@ -14,10 +14,7 @@ namespace Contract.Common
 
         public List<string> GetRunningChromaApps()
         {
-            lock (RunningApps)
-            {
-                return new List<string>(RunningApps);
-            }
+            return new List<string>(RunningApps);
         }
 
         public void Dispose()
