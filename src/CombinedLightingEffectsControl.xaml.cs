@@ -77,7 +77,7 @@ namespace Ixtelin.Synapse3.ElsaControls
         /// </summary>
         public void OnLoad()
         {
-            isFirstLoad = true;
+            isFirstLoad = LightPacsCmb.Items.Count == 0;
             this.CheckIfAnyChromaAppRunning();
 
             LightingEffectsControl controlctl = null;
@@ -105,9 +105,8 @@ namespace Ixtelin.Synapse3.ElsaControls
         {
             try
             {
-                // Match is a case-insensitive substring test on the module name, while
-                // OnOffAdvancedLighting uses an exact case-insensitive match, so a module whose
-                // name only contains the code shows the studio panel here but is refused there.
+                // Match is a case-insensitive substring test on the module name, the same test
+                // that ToggleButton_Click and OnOffAdvancedLighting make.
                 _isChromaInstalled = ApplicationSetting._instance.OptionalInstalledModules.Any(x =>
                          x.Name.ToUpper(CultureInfo.InvariantCulture).Contains(Constants.IXTELIN_CHROMA_MODULE));
 
@@ -369,8 +368,8 @@ namespace Ixtelin.Synapse3.ElsaControls
         private void LightPacsCmb_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             // The first selection change after OnLoad comes from filling or restoring the combo
-            // box, not from the user, so it is swallowed; OnLoad resets this flag each time the
-            // panel is shown.
+            // box, not from the user, so it is swallowed; OnLoad sets this flag only while the
+            // combo box is still empty, so a panel shown again lets the user's first pick through.
             if (isFirstLoad)
             {
                 isFirstLoad = false;
@@ -421,7 +420,7 @@ namespace Ixtelin.Synapse3.ElsaControls
         {
             // Without the studio module the service is never told to enable or disable advanced
             // lighting, although the toggle and view have already changed.
-            if (!ApplicationSetting._instance.OptionalInstalledModules.Any(x => x.Name.Equals(Constants.IXTELIN_CHROMA_MODULE, StringComparison.InvariantCultureIgnoreCase)))
+            if (!ApplicationSetting._instance.OptionalInstalledModules.Any(x => x.Name.ToUpper(CultureInfo.InvariantCulture).Contains(Constants.IXTELIN_CHROMA_MODULE)))
             {
                 RzLogger.WriteLine("Chroma Studio is not insatlled");
                 return;

@@ -65,18 +65,18 @@ namespace Ixtelin.Synapse3.ElsaControls
         /// <param name="e"></param>
         private void CurveInputGraph_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
+            // Let's unsubscribe from last object before replacing the data context with a new object
+            var oldViewModel = e.OldValue as FanPumpCurveViewModel;
+            if (oldViewModel != null)
+            {
+                oldViewModel.PropertyChanged -= CurveInputGraph_PropertyChanged;
+            }
             if (e.NewValue != null)
             {
                 // An exact type check is used, so a subclass of FanPumpCurveViewModel is not wired
                 // up.
                 if (e.NewValue.GetType() == typeof(FanPumpCurveViewModel))
                 {
-                    // Let's unsubscribe from last object before replacing the data context with a new object
-                    var oldViewModel = e.OldValue as FanPumpCurveViewModel;
-                    if (oldViewModel != null)
-                    {
-                        oldViewModel.PropertyChanged -= CurveInputGraph_PropertyChanged;
-                    }
                     (this.DataContext as FanPumpCurveViewModel).PropertyChanged -= CurveInputGraph_PropertyChanged;
 
                     // Let's subscribe to new object that with replace the old data context.

@@ -146,8 +146,12 @@ namespace Ixtelin.Synapse3.ElsaControls
                 {
                     ((LightingModel)((DeviceLightingViewModel)this.DataContext).LightingModel).IsSwitchOffLightingWhenDisplayOff = System.Convert.ToBoolean(advanceLedGetter.DisplayState);
                     ((LightingModel)((DeviceLightingViewModel)this.DataContext).LightingModel).IsSwitchOffLightWhenIdle = System.Convert.ToBoolean(advanceLedGetter.IdleState);
-                    ((LightingModel)((DeviceLightingViewModel)this.DataContext).LightingModel).SwitchOffMin = Convert.ToInt32(advanceLedGetter.IdleStateValue);
-                    IdleSlider.Value = Convert.ToInt32(advanceLedGetter.IdleStateValue);
+                    ((LightingModel)((DeviceLightingViewModel)this.DataContext).LightingModel).SwitchOffMin = Convert.ToInt32(advanceLedGetter.IdleStateValue) / 60;
+                    // The service holds seconds, the slider minutes; with _isUICall cleared the
+                    // loaded value is not sent back.
+                    _isUICall = false;
+                    IdleSlider.Value = Convert.ToInt32(advanceLedGetter.IdleStateValue) / 60;
+                    _isUICall = true;
                     // Keeps CalculateAccelerationValue's direction check relative to the value
                     // just loaded, not a stale one.
                     previousValue = IdleSlider.Value;
@@ -298,33 +302,39 @@ namespace Ixtelin.Synapse3.ElsaControls
                 }
                 else
                 {
-                    // Start and Stop bracket the awaited fetch for navigation. If the fetch
-                    // throws, the catch below runs and Stop is not reached.
+                    // Start and Stop bracket the awaited fetch for navigation; Stop runs in the
+                    // finally, so a fetch that throws still ends the busy state.
                     _navigationStore.Start(RequestType.DeviceAssignAction);
-                    advanceLedGetter = await _advancePowerSettingsClient.GetByDeviceHandle(objDevice.Handle);
-
-                    this.Dispatcher.Invoke(() =>
+                    try
                     {
-                        // The control may have lost its data context while the fetch was awaited,
-                        // so the model is checked again on the UI thread.
-                        if (this.DataContext == null) return;
-                        if (((DeviceLightingViewModel)this.DataContext).LightingModel == null) return;
+                        advanceLedGetter = await _advancePowerSettingsClient.GetByDeviceHandle(objDevice.Handle);
 
-                        ((LightingModel)((DeviceLightingViewModel)this.DataContext).LightingModel).IsSwitchOffLightingWhenDisplayOff = System.Convert.ToBoolean(advanceLedGetter.DisplayState);
-                        ((LightingModel)((DeviceLightingViewModel)this.DataContext).LightingModel).IsSwitchOffLightWhenIdle = System.Convert.ToBoolean(advanceLedGetter.IdleState);
-                        ((LightingModel)((DeviceLightingViewModel)this.DataContext).LightingModel).SwitchOffMin = Convert.ToInt32(advanceLedGetter.IdleStateValue) / 60;
-                        // Clearing _isUICall stops IdleSlider_ValueChanged from sending the loaded
-                        // value back to the service while the controls are filled from it. It must
-                        // be restored after the update.
-                        _isUICall = false;
-                        // IdleSlider is set here from the raw IdleStateValue, and
-                        // updateControlsBinding then sets it again to that value divided by 60.
-                        // For example, 300 becomes 5.
-                        IdleSlider.Value = Convert.ToInt32(advanceLedGetter.IdleStateValue);
-                        updateControlsBinding();
-                        _isUICall = true;
-                    });
-                    _navigationStore.Stop(RequestType.DeviceAssignAction);
+                        this.Dispatcher.Invoke(() =>
+                        {
+                            // The control may have lost its data context while the fetch was awaited,
+                            // so the model is checked again on the UI thread.
+                            if (this.DataContext == null) return;
+                            if (((DeviceLightingViewModel)this.DataContext).LightingModel == null) return;
+
+                            ((LightingModel)((DeviceLightingViewModel)this.DataContext).LightingModel).IsSwitchOffLightingWhenDisplayOff = System.Convert.ToBoolean(advanceLedGetter.DisplayState);
+                            ((LightingModel)((DeviceLightingViewModel)this.DataContext).LightingModel).IsSwitchOffLightWhenIdle = System.Convert.ToBoolean(advanceLedGetter.IdleState);
+                            ((LightingModel)((DeviceLightingViewModel)this.DataContext).LightingModel).SwitchOffMin = Convert.ToInt32(advanceLedGetter.IdleStateValue) / 60;
+                            // Clearing _isUICall stops IdleSlider_ValueChanged from sending the loaded
+                            // value back to the service while the controls are filled from it. It must
+                            // be restored after the update.
+                            _isUICall = false;
+                            // IdleSlider is set here from the raw IdleStateValue, and
+                            // updateControlsBinding then sets it again to that value divided by 60.
+                            // For example, 300 becomes 5.
+                            IdleSlider.Value = Convert.ToInt32(advanceLedGetter.IdleStateValue);
+                            updateControlsBinding();
+                            _isUICall = true;
+                        });
+                    }
+                    finally
+                    {
+                        _navigationStore.Stop(RequestType.DeviceAssignAction);
+                    }
                 }
             }
             catch (Exception Ex)
@@ -390,7 +400,7 @@ namespace Ixtelin.Synapse3.ElsaControls
                         LedPowerSettings advancedPowerSettings = new LedPowerSettings();
                         advancedPowerSettings.Device = UtilityFunctions.ConvertDevice(objDevice);
                         advancedPowerSettings.IdleState = (uint)(isIdleEnabled.IsChecked.Value ? 1 : 0);
-                        advancedPowerSettings.IdleStateValue = (uint)IdleSlider.Value;
+                        advancedPowerSettings.IdleStateValue = (uint)IdleSlider.Value * 60;
                         advancedPowerSettings.DisplayState = 1;
                         advancedPowerSettings.Profile = GetSetProfile;
                         _advancePowerSettingsClient.Set(advancedPowerSettings);
@@ -410,7 +420,7 @@ namespace Ixtelin.Synapse3.ElsaControls
                         LedPowerSettings advancedPowerSettings = new LedPowerSettings();
                         advancedPowerSettings.Device = UtilityFunctions.ConvertDevice(objDevice);
                         advancedPowerSettings.IdleState = (uint)(isIdleEnabled.IsChecked.Value ? 1 : 0);
-                        advancedPowerSettings.IdleStateValue = (uint)IdleSlider.Value;
+                        advancedPowerSettings.IdleStateValue = (uint)IdleSlider.Value * 60;
                         advancedPowerSettings.DisplayState = 0;
                         advancedPowerSettings.Profile = GetSetProfile;
                         _advancePowerSettingsClient.Set(advancedPowerSettings);
@@ -449,7 +459,7 @@ namespace Ixtelin.Synapse3.ElsaControls
                         LedPowerSettings advancedPowerSettings = new LedPowerSettings();
                         advancedPowerSettings.Device = objDevice;
                         advancedPowerSettings.IdleState = 1;
-                        advancedPowerSettings.IdleStateValue = (uint)IdleSlider.Value;
+                        advancedPowerSettings.IdleStateValue = (uint)IdleSlider.Value * 60;
                         advancedPowerSettings.DisplayState = (uint)(DisplayCheckBox.IsChecked.Value ? 1 : 0);
                         advancedPowerSettings.Profile = GetSetProfile;
                         _advancePowerSettingsClient.Set(advancedPowerSettings);
@@ -469,7 +479,7 @@ namespace Ixtelin.Synapse3.ElsaControls
                         LedPowerSettings advancedPowerSettings = new LedPowerSettings();
                         advancedPowerSettings.Device = objDevice;
                         advancedPowerSettings.IdleState = 0;
-                        advancedPowerSettings.IdleStateValue = (uint)IdleSlider.Value;
+                        advancedPowerSettings.IdleStateValue = (uint)IdleSlider.Value * 60;
                         advancedPowerSettings.DisplayState = (uint)(DisplayCheckBox.IsChecked.Value ? 1 : 0);
                         advancedPowerSettings.Profile = GetSetProfile;
                         _advancePowerSettingsClient.Set(advancedPowerSettings);
@@ -508,7 +518,7 @@ namespace Ixtelin.Synapse3.ElsaControls
                     LedPowerSettings advancedPowerSettings = new LedPowerSettings();
                     advancedPowerSettings.Device = objDevice;
                     advancedPowerSettings.IdleState = 1;
-                    advancedPowerSettings.IdleStateValue = (uint)IdleSlider.Value;
+                    advancedPowerSettings.IdleStateValue = (uint)IdleSlider.Value * 60;
                     advancedPowerSettings.DisplayState = (uint)(DisplayCheckBox.IsChecked.Value ? 1 : 0);
                     advancedPowerSettings.Profile = GetSetProfile;
                     _advancePowerSettingsClient.Set(advancedPowerSettings);
@@ -559,7 +569,7 @@ namespace Ixtelin.Synapse3.ElsaControls
                             LedPowerSettings advancedPowerSettings = new LedPowerSettings();
                             advancedPowerSettings.Device = objDevice;
                             advancedPowerSettings.IdleState = (uint)(isIdleEnabled.IsChecked.Value ? 1 : 0);
-                            advancedPowerSettings.IdleStateValue = (uint)IdleSlider.Value;
+                            advancedPowerSettings.IdleStateValue = (uint)IdleSlider.Value * 60;
                             advancedPowerSettings.DisplayState = (uint)(DisplayCheckBox.IsChecked.Value ? 1 : 0);
                             advancedPowerSettings.Profile = GetSetProfile;
                             _advancePowerSettingsClient.Set(advancedPowerSettings);

@@ -58,6 +58,7 @@ namespace Ixtelin.Synapse3.ElsaControls
         private readonly Device deviceInfo;
         private ControlDictionary controlDictionary;
         private CancellationTokenSource _setEffecTokenSource;
+        private Task _setEffectTask;
         private readonly QuickEffectDefaults defaults;
         private DeviceInstance _deviceInstance;
         private readonly DeviceEventsClient _deviceEventsClient;
@@ -176,17 +177,21 @@ namespace Ixtelin.Synapse3.ElsaControls
         private void UtilityFunctions_ThemeChange(SynapseUiTheme obj)
         {
             // A theme change reapplies the direction toggle only for regions whose wave controls
-            // are currently visible.
+            // are currently visible; directionType is cleared before each call, so the style is
+            // taken again from the new theme's resources.
             if (WavesStack.Visibility == Visibility.Visible)
             {
+                directionType = string.Empty;
                 SetWaveDirectionToggle();
             }
             if (WaveToggleP.Visibility == Visibility.Visible)
             {
+                directionType = string.Empty;
                 SetWaveDirectionToggle(PumpRegionIndex);
             }
             if (WaveToggleF.Visibility == Visibility.Visible)
             {
+                directionType = string.Empty;
                 SetWaveDirectionToggle(FanRegionIndex);
             }
         }
@@ -224,11 +229,14 @@ namespace Ixtelin.Synapse3.ElsaControls
 
         private void LightingEffectsCtl_Unloaded(object sender, RoutedEventArgs e)
         {
-            // The handlers detached here are re-attached in Loaded and OnLoad. The client is
-            // disposed and recreated on the next load instead of being reused.
+            // The handlers detached here are re-attached in Loaded. The client is disposed once
+            // the last send is done, and recreated on the next load instead of being reused.
             ApplicationSetting.GetApplicationSettingInstance().PlugedDevices.CollectionChanged -= PluggedDevices_CollectionChanged;
             UtilityFunctions.ThemeChange -= UtilityFunctions_ThemeChange;
-            effectsClient?.Dispose();
+            UtilityFunctions.LanguageChange -= UtilityFunctions_LanguageChange;
+            ApplicationEventsClient.getInstance().OnQuickEffectsChangedChanged -= OnQuickEffectsChangedChanged;
+            var client = effectsClient;
+            (_setEffectTask ?? Task.CompletedTask).ContinueWith(t => client?.Dispose());
             effectsClient = null;
             res = null;
             if (_deviceEventsClient != null)
@@ -249,6 +257,14 @@ namespace Ixtelin.Synapse3.ElsaControls
                 }
                 res = (ResourceDictionary)Application.LoadComponent(new System.Uri("/Ixtelin.Synapse3.CommonResources;component/Resources/ResourceStyles/Styles/RzSynapseDirectionToggle.xaml", System.UriKind.RelativeOrAbsolute));
                 ApplicationSetting.GetApplicationSettingInstance().PlugedDevices.CollectionChanged += PluggedDevices_CollectionChanged;
+                UtilityFunctions.ThemeChange -= UtilityFunctions_ThemeChange;
+                UtilityFunctions.ThemeChange += UtilityFunctions_ThemeChange;
+                UtilityFunctions.LanguageChange -= UtilityFunctions_LanguageChange;
+                UtilityFunctions.LanguageChange += UtilityFunctions_LanguageChange;
+                _deviceEventsClient.OnEventPowerSwitchStateChanged -= Dec_OnEventPowerSwitchStateChanged;
+                _deviceEventsClient.OnEventPowerSwitchStateChanged += Dec_OnEventPowerSwitchStateChanged;
+                ApplicationEventsClient.getInstance().OnQuickEffectsChangedChanged -= OnQuickEffectsChangedChanged;
+                ApplicationEventsClient.getInstance().OnQuickEffectsChangedChanged += OnQuickEffectsChangedChanged;
             }
             catch (Exception ex)
             {
@@ -365,9 +381,11 @@ namespace Ixtelin.Synapse3.ElsaControls
                 lightingModel.GlobalQuickEffects = lightingEffect;
             }
 
-            // Sending runs off the UI thread. Cancelling the previous token only stops a send that
+            // Sending runs off the UI thread, with the client of this moment, which Unloaded
+            // disposes only after the send. Cancelling the previous token only stops a send that
             // hasn't started yet; a send already running still completes.
-            Task.Run(() => { effectsClient.SetMultiRegionEffect(deviceInfo.Handle, lightingEffect); }, _setEffecTokenSource.Token);
+            var client = effectsClient;
+            _setEffectTask = Task.Run(() => { client.SetMultiRegionEffect(deviceInfo.Handle, lightingEffect); }, _setEffecTokenSource.Token);
         }
 
         private void AssignEffects(Contract.LightingEffectsLib.LightingEffects lightingEffect)
@@ -444,8 +462,9 @@ namespace Ixtelin.Synapse3.ElsaControls
             _deviceInstance = DeviceHelper.GetDeviceInstance(UtilityFunctions.ConvertDevice(objDevice));
 
             res = (ResourceDictionary)Application.LoadComponent(new System.Uri("/Ixtelin.Synapse3.CommonResources;component/Resources/ResourceStyles/Styles/RzSynapseDirectionToggle.xaml", System.UriKind.RelativeOrAbsolute));
-            // The toggle is styled only while directionType is empty. The selection handler clears
-            // it first, so each Wave selection picks the style from the device's WaveDirection.
+            // The toggle is styled only while directionType is empty. The selection handler and a
+            // theme change clear it first, so each Wave selection picks the style from the
+            // device's WaveDirection.
             if (_deviceInstance != null && String.IsNullOrEmpty(directionType))
             {
                 // A WaveDirection not listed here leaves the wave controls hidden and
@@ -758,7 +777,9 @@ namespace Ixtelin.Synapse3.ElsaControls
                     if ((effect != null) && (selectedEffects[regionIndex] == ((ComboBox)sender).SelectedValue.ToString()))
                     {
                         UpdateColorPicker(effect, effect.Colors[0], regionIndex, 1);
+                        ((Slider)controls[Controls.DurationSlider]).ValueChanged -= ReactiveDurationSlider_ValueChanged;
                         AssignValueDuration(effect.Duration, (Slider)controls[Controls.DurationSlider]);
+                        ((Slider)controls[Controls.DurationSlider]).ValueChanged += ReactiveDurationSlider_ValueChanged;
                     }
                     else
                     {
@@ -788,7 +809,9 @@ namespace Ixtelin.Synapse3.ElsaControls
                         SetCheckedDisplayCheckBox(effect, effect.RandomColor, regionIndex);
                         if (effect.RandomColor)
                             SetEnabledColorPickers(false, regionIndex);
+                        ((Slider)controls[Controls.DurationSlider]).ValueChanged -= ReactiveDurationSlider_ValueChanged;
                         AssignValueDuration(effect.Duration, (Slider)controls[Controls.DurationSlider]);
+                        ((Slider)controls[Controls.DurationSlider]).ValueChanged += ReactiveDurationSlider_ValueChanged;
                     }
                     else
                     {
@@ -869,7 +892,9 @@ namespace Ixtelin.Synapse3.ElsaControls
                     // rectangle that matches no preset leaves the list with no selection.
                     if ((effect != null) && (selectedEffects[regionIndex] == ((ComboBox)sender).SelectedValue.ToString()))
                     {
+                        ((ListBox)controls[Controls.ListBoxSelectionPreset]).SelectionChanged -= ListBoxSelectionPreset_SelectionChanged;
                         ((ListBox)controls[Controls.ListBoxSelectionPreset]).SelectedItem = _presets.FirstOrDefault(x => x.Area.Equals(effect.ScreenRect));
+                        ((ListBox)controls[Controls.ListBoxSelectionPreset]).SelectionChanged += ListBoxSelectionPreset_SelectionChanged;
                     }
                     else
                     {
@@ -921,7 +946,9 @@ namespace Ixtelin.Synapse3.ElsaControls
                         ((FrameworkElement)controls[Controls.ColorBoostStack]).Visibility = Visibility.Visible;
                         if ((effect != null) && (selectedEffects[regionIndex] == ((ComboBox)sender).SelectedValue.ToString()))
                         {
+                            ((QuickSpinnerControl)controls[Controls.SpeedSpinner]).OnValueChanged -= SpeedSpinner_OnValueChanged;
                             ((QuickSpinnerControl)controls[Controls.SpeedSpinner]).Value = effect.BoostLevel;
+                            ((QuickSpinnerControl)controls[Controls.SpeedSpinner]).OnValueChanged += SpeedSpinner_OnValueChanged;
                             UpdateSpeedSpinner(effect, effect.BoostLevel, regionIndex);
                         }
                         else
