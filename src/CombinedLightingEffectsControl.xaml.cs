@@ -225,7 +225,7 @@ namespace Ixtelin.Synapse3.ElsaControls
         {
             this.Dispatcher.Invoke(() =>
             {
-                tglLightingButton.IsChecked = Convert.ToBoolean(isChromaEnabled);
+                tglLightingButton.IsChecked = isChromaEnabled;
 
                 if (!Convert.ToBoolean(this.tglLightingButton.IsChecked))
                 {
@@ -445,14 +445,12 @@ namespace Ixtelin.Synapse3.ElsaControls
             {
                 return;
             }
+            foreach (Device device in ApplicationSetting.GetApplicationSettingInstance().PlugedDevices)
             {
-                foreach (Device device in ApplicationSetting.GetApplicationSettingInstance().PlugedDevices)
+                DeviceInstance instance = Common.DeviceHelper.GetDeviceInstance(device);
+                if (LightingEffectsList.Instance().IsChromaEnabledDevice(device) || instance.IsChromaEnabled)
                 {
-                    DeviceInstance instance = Common.DeviceHelper.GetDeviceInstance(device);
-                    if (LightingEffectsList.Instance().IsChromaEnabledDevice(device) || instance.IsChromaEnabled)
-                    {
-                        result.Add(device.Product_ID + "_" + device.Edition_ID);
-                    }
+                    result.Add(device.Product_ID + "_" + device.Edition_ID);
                 }
             }
         }
@@ -579,12 +577,7 @@ namespace Ixtelin.Synapse3.ElsaControls
                 var plugin = Host.GetPlugin(Constants.IXTELIN_CHROMABROADCASTER_MODULE);
                 if (plugin != null)
                 {
-                    PluginBase myPlugin = null;
-                    myPlugin = (PluginBase)plugin;
-                    if (myPlugin != null)
-                    {
-                        ((TabControl)myPlugin.GetUiContent().Content).SelectedIndex = 0;
-                    }
+                    ((TabControl)((PluginBase)plugin).GetUiContent().Content).SelectedIndex = 0;
                 }
             }
             else

@@ -211,7 +211,7 @@ namespace Ixtelin.Synapse3.ElsaControls
                         // The point index is the last character of the button name, so only
                         // EllipsePoint0 to EllipsePoint9 map correctly; a name ending in a
                         // non-digit makes Convert.ToInt32 throw.
-                        movingPointIndex = Convert.ToInt32((sender as FrameworkElement)?.Name?.ToString().Substring((sender as FrameworkElement).Name.ToString().Length - 1, 1));
+                        movingPointIndex = Convert.ToInt32(_element.Name?.Substring(_element.Name.Length - 1, 1));
                         _element?.CaptureMouse();
                         movingPoints = e.GetPosition(MainCanvas);
                     }
@@ -264,7 +264,7 @@ namespace Ixtelin.Synapse3.ElsaControls
             // The 8 pixel shift moves the point button so it is centred on the curve point; with
             // parameter "left" the result is X - 8, otherwise Y - 8, so a point at (100, 50) gives
             // Left 92 and Top 42.
-            return (string)parameter == "left" ? thumbUpperLeftPoint.HasValue ? thumbUpperLeftPoint.GetValueOrDefault().X - 8 : (double?)null : thumbUpperLeftPoint.HasValue ? thumbUpperLeftPoint.GetValueOrDefault().Y - 8 : (double?)null;
+            return (string)parameter == "left" ? thumbUpperLeftPoint.Value.X - 8 : thumbUpperLeftPoint.Value.Y - 8;
         }
 
         /// <summary>

@@ -135,18 +135,18 @@ namespace Ixtelin.Synapse3.ElsaControls
             {
                 if (ledGetter != null)
                 {
-                    ((LightingModel)((DeviceLightingViewModel)this.DataContext).LightingModel).IsSwitchOffLightingWhenDisplayOff = System.Convert.ToBoolean(ledGetter.DisplayState);
-                    ((LightingModel)((DeviceLightingViewModel)this.DataContext).LightingModel).IsSwitchOffLightWhenIdle = System.Convert.ToBoolean(ledGetter.IdleState);
-                    ((LightingModel)((DeviceLightingViewModel)this.DataContext).LightingModel).SwitchOffMin = Convert.ToInt32(ledGetter.IdleStateValue);
+                    ((DeviceLightingViewModel)this.DataContext).LightingModel.IsSwitchOffLightingWhenDisplayOff = System.Convert.ToBoolean(ledGetter.DisplayState);
+                    ((DeviceLightingViewModel)this.DataContext).LightingModel.IsSwitchOffLightWhenIdle = System.Convert.ToBoolean(ledGetter.IdleState);
+                    ((DeviceLightingViewModel)this.DataContext).LightingModel.SwitchOffMin = Convert.ToInt32(ledGetter.IdleStateValue);
                 }
             }
             else
             {
                 if (advanceLedGetter != null)
                 {
-                    ((LightingModel)((DeviceLightingViewModel)this.DataContext).LightingModel).IsSwitchOffLightingWhenDisplayOff = System.Convert.ToBoolean(advanceLedGetter.DisplayState);
-                    ((LightingModel)((DeviceLightingViewModel)this.DataContext).LightingModel).IsSwitchOffLightWhenIdle = System.Convert.ToBoolean(advanceLedGetter.IdleState);
-                    ((LightingModel)((DeviceLightingViewModel)this.DataContext).LightingModel).SwitchOffMin = Convert.ToInt32(advanceLedGetter.IdleStateValue) / 60;
+                    ((DeviceLightingViewModel)this.DataContext).LightingModel.IsSwitchOffLightingWhenDisplayOff = System.Convert.ToBoolean(advanceLedGetter.DisplayState);
+                    ((DeviceLightingViewModel)this.DataContext).LightingModel.IsSwitchOffLightWhenIdle = System.Convert.ToBoolean(advanceLedGetter.IdleState);
+                    ((DeviceLightingViewModel)this.DataContext).LightingModel.SwitchOffMin = Convert.ToInt32(advanceLedGetter.IdleStateValue) / 60;
                     // The service holds seconds, the slider minutes; with _isUICall cleared the
                     // loaded value is not sent back.
                     _isUICall = false;
@@ -225,7 +225,6 @@ namespace Ixtelin.Synapse3.ElsaControls
                 vLastInputInfo.dwTime = 0;
 
                 if (this.DataContext == null || objDevice == null) return;
-                else
                 if (GetLastInputInfo(ref vLastInputInfo) && dataContextSet)
                 {
                     // Milliseconds since the last keyboard or mouse input, from the difference
@@ -233,13 +232,13 @@ namespace Ixtelin.Synapse3.ElsaControls
                     // For example, 125000 here becomes 125 seconds after the division by 1000
                     // below.
                     decimal dec = Environment.TickCount - vLastInputInfo.dwTime;
-                    if (((LightingModel)((DeviceLightingViewModel)this.DataContext).LightingModel).IsSwitchOffLightWhenIdle)
+                    if (((DeviceLightingViewModel)this.DataContext).LightingModel.IsSwitchOffLightWhenIdle)
                     {
                         // SwitchOffMin is compared in seconds after multiplying by 60. With
                         // SwitchOffMin = 2, lights go off once idle time passes 120 seconds.
                         // isLightingOff == false makes this fire once per idle period rather than
                         // on every tick.
-                        if ((dec / 1000) > ((((LightingModel)((DeviceLightingViewModel)this.DataContext).LightingModel).SwitchOffMin) * 60) && isLightingOff == false)
+                        if ((dec / 1000) > (((DeviceLightingViewModel)this.DataContext).LightingModel.SwitchOffMin * 60) && isLightingOff == false)
                         {
                             RzLogger.WriteLogs("RequestToBackend, " + objDevice.Name + ", Lighting, dispatcherTimer_Tick, isLightingOff=False");
                             RzLogger.FunctionExecutionTimeLog("RequestToBackend, " + objDevice.Name + ", Lighting, dispatcherTimer_Tick, isLightingOff=False");
@@ -253,7 +252,7 @@ namespace Ixtelin.Synapse3.ElsaControls
                             }
                             isLightingOff = true;
                         }
-                        else if ((dec / 1000) < ((((LightingModel)((DeviceLightingViewModel)this.DataContext).LightingModel).SwitchOffMin) * 60) && isLightingOff == true)
+                        else if ((dec / 1000) < (((DeviceLightingViewModel)this.DataContext).LightingModel.SwitchOffMin * 60) && isLightingOff == true)
                         {
                             RzLogger.WriteLogs("RequestToBackend, " + objDevice.Name + ", Lighting, dispatcherTimer_Tick, isLightingOff=True");
                             RzLogger.FunctionExecutionTimeLog("RequestToBackend, " + objDevice.Name + ", Lighting, dispatcherTimer_Tick, isLightingOff=True");
@@ -316,9 +315,9 @@ namespace Ixtelin.Synapse3.ElsaControls
                             if (this.DataContext == null) return;
                             if (((DeviceLightingViewModel)this.DataContext).LightingModel == null) return;
 
-                            ((LightingModel)((DeviceLightingViewModel)this.DataContext).LightingModel).IsSwitchOffLightingWhenDisplayOff = System.Convert.ToBoolean(advanceLedGetter.DisplayState);
-                            ((LightingModel)((DeviceLightingViewModel)this.DataContext).LightingModel).IsSwitchOffLightWhenIdle = System.Convert.ToBoolean(advanceLedGetter.IdleState);
-                            ((LightingModel)((DeviceLightingViewModel)this.DataContext).LightingModel).SwitchOffMin = Convert.ToInt32(advanceLedGetter.IdleStateValue) / 60;
+                            ((DeviceLightingViewModel)this.DataContext).LightingModel.IsSwitchOffLightingWhenDisplayOff = System.Convert.ToBoolean(advanceLedGetter.DisplayState);
+                            ((DeviceLightingViewModel)this.DataContext).LightingModel.IsSwitchOffLightWhenIdle = System.Convert.ToBoolean(advanceLedGetter.IdleState);
+                            ((DeviceLightingViewModel)this.DataContext).LightingModel.SwitchOffMin = Convert.ToInt32(advanceLedGetter.IdleStateValue) / 60;
                             // Clearing _isUICall stops IdleSlider_ValueChanged from sending the loaded
                             // value back to the service while the controls are filled from it. It must
                             // be restored after the update.

@@ -398,8 +398,6 @@ namespace Ixtelin.Synapse3.ElsaControls
             //Save current effect
             regionEffects[regionIndex] = lightingEffect;
 
-            // Required to get current plugged effect
-            Contract.LightingEffectsLib.LightingEffects effect = regionEffects[regionIndex];
             // The effect can arrive from the event client off the UI thread, so all control access
             // is marshalled to the dispatcher.
             Dispatcher.Invoke(() =>
@@ -417,19 +415,19 @@ namespace Ixtelin.Synapse3.ElsaControls
                     items.Remove(Application.Current.TryFindResource("None").ToString());
                     ((ComboBox)controls[Controls.ComboBoxEffects]).ItemsSource = items;
 
-                    effect.Device = deviceInfo;
+                    lightingEffect.Device = deviceInfo;
                     // The current device is placed first in Devices, and only if it isn't already
                     // in the list, so repeated assignments don't add duplicates.
-                    if (!effect.Devices.Contains(deviceInfo))
+                    if (!lightingEffect.Devices.Contains(deviceInfo))
                     {
-                        effect.Devices.Insert(0, deviceInfo);
+                        lightingEffect.Devices.Insert(0, deviceInfo);
                     }
                     // Recorded before the ComboBox is updated, so the refresh at the end sees an
                     // unchanged selection and reuses this effect's colors and options instead of
                     // defaults.
-                    selectedEffects[regionIndex] = effect.Effect == "spectrum" ? UtilityFunctions.GetLocalizedValue(EffectType.Spectrum) : (string)Application.Current.TryFindResource(Ixtelin.Synapse3.Common.UtilityFunctions.UppercaseFirst(effect.Effect));
+                    selectedEffects[regionIndex] = lightingEffect.Effect == "spectrum" ? UtilityFunctions.GetLocalizedValue(EffectType.Spectrum) : (string)Application.Current.TryFindResource(Ixtelin.Synapse3.Common.UtilityFunctions.UppercaseFirst(lightingEffect.Effect));
                     ((ComboBox)controls[Controls.ComboBoxEffects]).SelectionChanged -= ComboBoxEffects_SelectionChanged;
-                    int effectIndex = effect.Effect == "spectrum" ? ((ComboBox)controls[Controls.ComboBoxEffects]).Items.IndexOf(UtilityFunctions.GetLocalizedValue(EffectType.Spectrum)) : ((ComboBox)controls[Controls.ComboBoxEffects]).Items.IndexOf(selectedEffects[regionIndex]);
+                    int effectIndex = lightingEffect.Effect == "spectrum" ? ((ComboBox)controls[Controls.ComboBoxEffects]).Items.IndexOf(UtilityFunctions.GetLocalizedValue(EffectType.Spectrum)) : ((ComboBox)controls[Controls.ComboBoxEffects]).Items.IndexOf(selectedEffects[regionIndex]);
                     // An effect name not present in the list (IndexOf returns -1) falls back to
                     // showing Spectrum.
                     if (effectIndex == -1)
@@ -473,17 +471,17 @@ namespace Ixtelin.Synapse3.ElsaControls
                 {
                     case WaveDirection.LeftRight:
                         ((ToggleButton)controls[Controls.WaveToggle]).Style = res["RzDirectionToggleButton.LeftRight"] as Style;
-                        ((FrameworkElement)controls[Controls.WavesStack]).Visibility = Visibility.Visible;
+                        controls[Controls.WavesStack].Visibility = Visibility.Visible;
                         directionType = "leftright";
                         break;
                     case WaveDirection.UpDown:
                         ((ToggleButton)controls[Controls.WaveToggle]).Style = res["RzDirectionToggleButton.UpDown"] as Style;
-                        ((FrameworkElement)controls[Controls.WavesStack]).Visibility = Visibility.Visible;
+                        controls[Controls.WavesStack].Visibility = Visibility.Visible;
                         directionType = "updown";
                         break;
                     case WaveDirection.CircularClockAntiClock:
                         ((ToggleButton)controls[Controls.WaveToggle]).Style = res["RzDirectionToggleButton.Circular"] as Style;
-                        ((FrameworkElement)controls[Controls.WavesStack]).Visibility = Visibility.Visible;
+                        controls[Controls.WavesStack].Visibility = Visibility.Visible;
                         directionType = "clockanticlock";
                         break;
                 }
@@ -555,18 +553,18 @@ namespace Ixtelin.Synapse3.ElsaControls
         {
 
             var controls = controlDictionary.GetControlDictionary(regionIndex);
-            ((FrameworkElement)controls[Controls.FirstColorStack]).Visibility = Visibility.Collapsed;
-            ((FrameworkElement)controls[Controls.SecondColorStack]).Visibility = Visibility.Collapsed;
-            ((FrameworkElement)controls[Controls.DisplayCheckBox]).Visibility = Visibility.Collapsed;
-            ((FrameworkElement)controls[Controls.SliderStack]).Visibility = Visibility.Collapsed;
-            ((FrameworkElement)controls[Controls.WavesStack]).Visibility = Visibility.Collapsed;
+            controls[Controls.FirstColorStack].Visibility = Visibility.Collapsed;
+            controls[Controls.SecondColorStack].Visibility = Visibility.Collapsed;
+            controls[Controls.DisplayCheckBox].Visibility = Visibility.Collapsed;
+            controls[Controls.SliderStack].Visibility = Visibility.Collapsed;
+            controls[Controls.WavesStack].Visibility = Visibility.Collapsed;
             ((CustomColorPicker)controls[Controls.ColorPicker1]).ShowTransparent = false;
             ((CustomColorPicker)controls[Controls.ColorPicker2]).ShowTransparent = false;
             ((CustomColorPicker)controls[Controls.AudioMeterColorPicker]).ShowTransparent = false;
-            ((FrameworkElement)controls[Controls.ScreenRegionStack]).Visibility = Visibility.Collapsed;
-            ((FrameworkElement)controls[Controls.ColorBoostStack]).Visibility = Visibility.Collapsed;
-            ((FrameworkElement)controls[Controls.RainbowColorStack]).Visibility = Visibility.Collapsed;
-            ((FrameworkElement)controls[Controls.WheelStack]).Visibility = Visibility.Collapsed;
+            controls[Controls.ScreenRegionStack].Visibility = Visibility.Collapsed;
+            controls[Controls.ColorBoostStack].Visibility = Visibility.Collapsed;
+            controls[Controls.RainbowColorStack].Visibility = Visibility.Collapsed;
+            controls[Controls.WheelStack].Visibility = Visibility.Collapsed;
         }
 
         /// <summary>
@@ -626,7 +624,7 @@ namespace Ixtelin.Synapse3.ElsaControls
                 if (DataContext == null)
                     return;
 
-                ((LightingModel)((DeviceLightingViewModel)DataContext).LightingModel).IsSwitchOffLightingWhenDisplayOffEnabled = true;
+                ((DeviceLightingViewModel)DataContext).LightingModel.IsSwitchOffLightingWhenDisplayOffEnabled = true;
 
                 var value = ((ComboBox)sender).SelectedValue.ToString();
                 // Cleared so the next Wave selection restyles the toggle and re-derives
@@ -645,9 +643,9 @@ namespace Ixtelin.Synapse3.ElsaControls
                 {
                     if (_deviceInstance.IsChromaEnabled)
                     {
-                        ((FrameworkElement)controls[Controls.FirstColorStack]).Visibility = Visibility.Visible;
-                        ((FrameworkElement)controls[Controls.SecondColorStack]).Visibility = Visibility.Visible;
-                        ((FrameworkElement)controls[Controls.DisplayCheckBox]).Visibility = Visibility.Visible;
+                        controls[Controls.FirstColorStack].Visibility = Visibility.Visible;
+                        controls[Controls.SecondColorStack].Visibility = Visibility.Visible;
+                        controls[Controls.DisplayCheckBox].Visibility = Visibility.Visible;
                         SetShowTransparentColorPickers(true, regionIndex);
                     }
 
@@ -683,7 +681,7 @@ namespace Ixtelin.Synapse3.ElsaControls
                     SetEnabledColorPickers(true, regionIndex);
                     if (_deviceInstance.IsChromaEnabled)
                     {
-                        ((FrameworkElement)controls[Controls.FirstColorStack]).Visibility = Visibility.Visible;
+                        controls[Controls.FirstColorStack].Visibility = Visibility.Visible;
                     }
                     if ((effect != null) && (selectedEffects[regionIndex] == ((ComboBox)sender).SelectedValue.ToString()))
                     {
@@ -703,7 +701,7 @@ namespace Ixtelin.Synapse3.ElsaControls
                 else if (value == UtilityFunctions.GetLocalizedValue(EffectType.Ripple))
                 {
                     SetEnabledColorPickers(true, regionIndex);
-                    ((FrameworkElement)controls[Controls.FirstColorStack]).Visibility = Visibility.Visible;
+                    controls[Controls.FirstColorStack].Visibility = Visibility.Visible;
                     // Ripple hides the apply-to-all button and label in every region, not only in
                     // this one.
                     btnChroma.Visibility = Visibility.Collapsed;
@@ -728,7 +726,7 @@ namespace Ixtelin.Synapse3.ElsaControls
                     //tell the handler not to switch off the lights
                     if (!_lightingStore.IsChromaEnabled)
                     {
-                        ((LightingModel)((DeviceLightingViewModel)DataContext).LightingModel).IsSwitchOffLightingWhenDisplayOffEnabled = false;
+                        ((DeviceLightingViewModel)DataContext).LightingModel.IsSwitchOffLightingWhenDisplayOffEnabled = false;
                     }
 
                     effect = new Contract.LightingEffectsLib.LightingEffects
@@ -772,8 +770,8 @@ namespace Ixtelin.Synapse3.ElsaControls
                 else if (value == UtilityFunctions.GetLocalizedValue(EffectType.Reactive))
                 {
                     SetEnabledColorPickers(true, regionIndex);
-                    ((FrameworkElement)controls[Controls.FirstColorStack]).Visibility = Visibility.Visible;
-                    ((FrameworkElement)controls[Controls.SliderStack]).Visibility = Visibility.Visible;
+                    controls[Controls.FirstColorStack].Visibility = Visibility.Visible;
+                    controls[Controls.SliderStack].Visibility = Visibility.Visible;
                     if ((effect != null) && (selectedEffects[regionIndex] == ((ComboBox)sender).SelectedValue.ToString()))
                     {
                         UpdateColorPicker(effect, effect.Colors[0], regionIndex, 1);
@@ -799,10 +797,10 @@ namespace Ixtelin.Synapse3.ElsaControls
                 else if (value == UtilityFunctions.GetLocalizedValue(EffectType.Starlight))
                 {
                     SetShowTransparentColorPickers(true, regionIndex);
-                    ((FrameworkElement)controls[Controls.FirstColorStack]).Visibility = Visibility.Visible;
-                    ((FrameworkElement)controls[Controls.SecondColorStack]).Visibility = Visibility.Visible;
-                    ((FrameworkElement)controls[Controls.DisplayCheckBox]).Visibility = Visibility.Visible;
-                    ((FrameworkElement)controls[Controls.SliderStack]).Visibility = Visibility.Visible;
+                    controls[Controls.FirstColorStack].Visibility = Visibility.Visible;
+                    controls[Controls.SecondColorStack].Visibility = Visibility.Visible;
+                    controls[Controls.DisplayCheckBox].Visibility = Visibility.Visible;
+                    controls[Controls.SliderStack].Visibility = Visibility.Visible;
                     if ((effect != null) && (selectedEffects[regionIndex] == ((ComboBox)sender).SelectedValue.ToString()))
                     {
                         UpdateColorPickerList(effect, regionIndex);
@@ -856,7 +854,7 @@ namespace Ixtelin.Synapse3.ElsaControls
                     {
                         effect = new Contract.LightingEffectsLib.LightingEffects
                         {
-                            Effect = (EffectType.Wave).ToString().ToLower(CultureInfo.InvariantCulture)
+                            Effect = EffectType.Wave.ToString().ToLower(CultureInfo.InvariantCulture)
                         };
                         SetCheckedWaveToggle(effect,defaults.Wave_check ?? false,regionIndex);
                         var toggleIsChecked = ((ToggleButton)controls[Controls.WaveToggle]).IsChecked;
@@ -876,7 +874,7 @@ namespace Ixtelin.Synapse3.ElsaControls
 
                             case "clockanticlock":
                                 ((ToggleButton)controls[Controls.WaveToggle]).Style = res["RzDirectionToggleButton.Circular"] as Style;
-                                ((FrameworkElement)controls[Controls.WavesStack]).Visibility = Visibility.Visible;
+                                controls[Controls.WavesStack].Visibility = Visibility.Visible;
                                 directionType = "clockanticlock";
                                 effect.Direction = (toggleIsChecked != null && toggleIsChecked == true) ? "clock" : "anticlock";
 
@@ -886,7 +884,7 @@ namespace Ixtelin.Synapse3.ElsaControls
                 }
                 else if (value == UtilityFunctions.GetLocalizedValue(EffectType.Ambient))
                 {
-                    ((FrameworkElement)controls[Controls.ScreenRegionStack]).Visibility = Visibility.Visible;
+                    controls[Controls.ScreenRegionStack].Visibility = Visibility.Visible;
                     _presets = (ObservableCollection<SelectionPreset>)((ListBox)controls[Controls.ListBoxSelectionPreset]).ItemsSource;
                     // Ambient restores the preset whose area equals the stored rectangle. A
                     // rectangle that matches no preset leaves the list with no selection.
@@ -924,7 +922,7 @@ namespace Ixtelin.Synapse3.ElsaControls
                     // all others get the boost spinner instead.
                     if (_deviceInstance.ShowRainbowColor)
                     {
-                        ((FrameworkElement)controls[Controls.RainbowColorStack]).Visibility = Visibility.Visible;
+                        controls[Controls.RainbowColorStack].Visibility = Visibility.Visible;
                         ((CustomColorPicker)controls[Controls.AudioMeterColorPicker]).ShowTransparent = true;
                         if ((effect != null) && (selectedEffects[regionIndex] == ((ComboBox)sender).SelectedValue.ToString()))
                         {
@@ -943,7 +941,7 @@ namespace Ixtelin.Synapse3.ElsaControls
                     }
                     else
                     {
-                        ((FrameworkElement)controls[Controls.ColorBoostStack]).Visibility = Visibility.Visible;
+                        controls[Controls.ColorBoostStack].Visibility = Visibility.Visible;
                         if ((effect != null) && (selectedEffects[regionIndex] == ((ComboBox)sender).SelectedValue.ToString()))
                         {
                             ((QuickSpinnerControl)controls[Controls.SpeedSpinner]).OnValueChanged -= SpeedSpinner_OnValueChanged;
@@ -955,7 +953,7 @@ namespace Ixtelin.Synapse3.ElsaControls
                         {
                             effect = new Contract.LightingEffectsLib.LightingEffects
                             {
-                                Effect = (Ixtelin.Synapse3.Common.EffectType.AudioMeter).ToString().ToLower()
+                                Effect = EffectType.AudioMeter.ToString().ToLower()
                             };
                             UpdateSpeedSpinner(effect, defaults.Audio_ColorBoost, regionIndex);
                         }
@@ -963,7 +961,7 @@ namespace Ixtelin.Synapse3.ElsaControls
                 }
                 else if (value == UtilityFunctions.GetLocalizedValue(EffectType.Wheel))
                 {
-                    ((FrameworkElement)controls[Controls.WheelStack]).Visibility = Visibility.Visible;
+                    controls[Controls.WheelStack].Visibility = Visibility.Visible;
                     if ((effect != null) && (selectedEffects[regionIndex] == ((ComboBox)sender).SelectedValue.ToString()))
                     {
                         // A missing Direction counts as checked, which means anticlock.
@@ -1073,8 +1071,8 @@ namespace Ixtelin.Synapse3.ElsaControls
         private void SetEnabledColorPickers(bool enabled, int regionIndex)
         {
             var controls = controlDictionary.GetControlDictionary(regionIndex);
-            ((System.Windows.UIElement)controls[Controls.ColorPicker1]).IsEnabled = enabled;
-            ((System.Windows.UIElement)controls[Controls.ColorPicker2]).IsEnabled = enabled;
+            controls[Controls.ColorPicker1].IsEnabled = enabled;
+            controls[Controls.ColorPicker2].IsEnabled = enabled;
         }
 
         /// <summary>
@@ -1318,7 +1316,6 @@ namespace Ixtelin.Synapse3.ElsaControls
         private void DisplayCheckBox_Checked(object sender, RoutedEventArgs e)
         {
             int regionIndex = GetRegionIndex((CheckBox)sender);
-            var controls = controlDictionary.GetControlDictionary(regionIndex);
             Contract.LightingEffectsLib.LightingEffects effect = regionEffects[regionIndex];
 
             if (effect != null) 
@@ -1332,7 +1329,6 @@ namespace Ixtelin.Synapse3.ElsaControls
         private void DisplayCheckBox_Unchecked(object sender, RoutedEventArgs e)
         {
             int regionIndex = GetRegionIndex((CheckBox)sender);
-            var controls = controlDictionary.GetControlDictionary(regionIndex);
             Contract.LightingEffectsLib.LightingEffects effect = regionEffects[regionIndex];
 
             if (effect != null)
