@@ -23,12 +23,12 @@ namespace Ixtelin.Synapse3.ElsaControls
         }
 
         /// <summary>
-        /// Inverse of GetRegionIndexByRegionId, though the parameter is a tab index, not an id.
-        /// Index 0 sets 4, index 1 sets 2147483649, and anything else sets 0.
+        /// Inverse of GetRegionIndexByRegionId: index 0 sets 4, index 1 sets 2147483649, and
+        /// anything else sets 0.
         /// </summary>
-        public static void SetRegionIdByRegionIndex(this LightingEffects lightingEffects, int regionId)
+        public static void SetRegionIdByRegionIndex(this LightingEffects lightingEffects, int regionIndex)
         {
-            switch (regionId)
+            switch (regionIndex)
             {
                 case 0:
                     lightingEffects.RegionId = 4;

@@ -57,7 +57,7 @@ namespace Ixtelin.Synapse3.ElsaControls
         private LightingEffectsClient effectsClient;
         private readonly Device deviceInfo;
         private ControlDictionary controlDictionary;
-        private CancellationTokenSource _setEffecTokenSource;
+        private CancellationTokenSource _setEffectTokenSource;
         private Task _setEffectTask;
         private readonly QuickEffectDefaults defaults;
         private DeviceInstance _deviceInstance;
@@ -158,8 +158,8 @@ namespace Ixtelin.Synapse3.ElsaControls
             UtilityFunctions.LanguageChange -= UtilityFunctions_LanguageChange;
             UtilityFunctions.LanguageChange += UtilityFunctions_LanguageChange;
             _deviceEventsClient = DeviceEventsClient.getInstance();
-            _deviceEventsClient.OnEventPowerSwitchStateChanged -= Dec_OnEventPowerSwitchStateChanged;
-            _deviceEventsClient.OnEventPowerSwitchStateChanged += Dec_OnEventPowerSwitchStateChanged;
+            _deviceEventsClient.OnEventPowerSwitchStateChanged -= DeviceEvents_OnEventPowerSwitchStateChanged;
+            _deviceEventsClient.OnEventPowerSwitchStateChanged += DeviceEvents_OnEventPowerSwitchStateChanged;
 
             ApplicationEventsClient.getInstance().OnQuickEffectsChangedChanged += OnQuickEffectsChangedChanged;
         }
@@ -199,7 +199,7 @@ namespace Ixtelin.Synapse3.ElsaControls
         /// <summary>
         /// Event Handler for PowerSwitch 
         /// </summary>     
-        private void Dec_OnEventPowerSwitchStateChanged(Device device, bool state)
+        private void DeviceEvents_OnEventPowerSwitchStateChanged(Device device, bool state)
         {
             // Power-switch events can be raised off the UI thread. Passing null arguments reuses
             // the device-list refresh, which re-runs each region's selection with e = null and
@@ -210,7 +210,7 @@ namespace Ixtelin.Synapse3.ElsaControls
             }));
         }
 
-        private void IsSyncEffectEnabled()
+        private void UpdateSyncEffectEnabled()
         {
             // Recomputed on every device-list change and every effect selection, because it
             // depends on both.
@@ -241,7 +241,7 @@ namespace Ixtelin.Synapse3.ElsaControls
             res = null;
             if (_deviceEventsClient != null)
             {
-                _deviceEventsClient.OnEventPowerSwitchStateChanged -= Dec_OnEventPowerSwitchStateChanged;
+                _deviceEventsClient.OnEventPowerSwitchStateChanged -= DeviceEvents_OnEventPowerSwitchStateChanged;
             }
         }
 
@@ -261,8 +261,8 @@ namespace Ixtelin.Synapse3.ElsaControls
                 UtilityFunctions.ThemeChange += UtilityFunctions_ThemeChange;
                 UtilityFunctions.LanguageChange -= UtilityFunctions_LanguageChange;
                 UtilityFunctions.LanguageChange += UtilityFunctions_LanguageChange;
-                _deviceEventsClient.OnEventPowerSwitchStateChanged -= Dec_OnEventPowerSwitchStateChanged;
-                _deviceEventsClient.OnEventPowerSwitchStateChanged += Dec_OnEventPowerSwitchStateChanged;
+                _deviceEventsClient.OnEventPowerSwitchStateChanged -= DeviceEvents_OnEventPowerSwitchStateChanged;
+                _deviceEventsClient.OnEventPowerSwitchStateChanged += DeviceEvents_OnEventPowerSwitchStateChanged;
                 ApplicationEventsClient.getInstance().OnQuickEffectsChangedChanged -= OnQuickEffectsChangedChanged;
                 ApplicationEventsClient.getInstance().OnQuickEffectsChangedChanged += OnQuickEffectsChangedChanged;
             }
@@ -284,7 +284,7 @@ namespace Ixtelin.Synapse3.ElsaControls
             if (convertedDevice.Product_ID <= 0)
                 return;
             _deviceInstance = DeviceHelper.GetDeviceInstance(convertedDevice);
-            Dispatcher.Invoke(IsSyncEffectEnabled);
+            Dispatcher.Invoke(UpdateSyncEffectEnabled);
 
             // Adding PropertyChanged here cause we need to register first then call the lightingcontrol functions
             ((DeviceLightingViewModel)DataContext).PropertyChanged -= PropertyChanged;
@@ -343,7 +343,7 @@ namespace Ixtelin.Synapse3.ElsaControls
 
         private void PluggedDevices_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
-            IsSyncEffectEnabled();
+            UpdateSyncEffectEnabled();
             try
             {
                 // A refresh for all three regions. The null e means the hardware isn't written to.
@@ -367,11 +367,11 @@ namespace Ixtelin.Synapse3.ElsaControls
             regionEffects[regionIndex] = lightingEffect;
 
             //Control set effect rates
-            if (_setEffecTokenSource != null)
+            if (_setEffectTokenSource != null)
             {
-                _setEffecTokenSource.Cancel();
+                _setEffectTokenSource.Cancel();
             }
-            _setEffecTokenSource = new CancellationTokenSource();
+            _setEffectTokenSource = new CancellationTokenSource();
 
             var lightingModel = ((DeviceLightingViewModel)DataContext).LightingModel;
 
@@ -385,7 +385,7 @@ namespace Ixtelin.Synapse3.ElsaControls
             // disposes only after the send. Cancelling the previous token only stops a send that
             // hasn't started yet; a send already running still completes.
             var client = effectsClient;
-            _setEffectTask = Task.Run(() => { client.SetMultiRegionEffect(deviceInfo.Handle, lightingEffect); }, _setEffecTokenSource.Token);
+            _setEffectTask = Task.Run(() => { client.SetMultiRegionEffect(deviceInfo.Handle, lightingEffect); }, _setEffectTokenSource.Token);
         }
 
         private void AssignEffects(Contract.LightingEffectsLib.LightingEffects lightingEffect)
@@ -555,7 +555,7 @@ namespace Ixtelin.Synapse3.ElsaControls
             var controls = controlDictionary.GetControlDictionary(regionIndex);
             controls[Controls.FirstColorStack].Visibility = Visibility.Collapsed;
             controls[Controls.SecondColorStack].Visibility = Visibility.Collapsed;
-            controls[Controls.DisplayCheckBox].Visibility = Visibility.Collapsed;
+            controls[Controls.RandomColorCheckBox].Visibility = Visibility.Collapsed;
             controls[Controls.SliderStack].Visibility = Visibility.Collapsed;
             controls[Controls.WavesStack].Visibility = Visibility.Collapsed;
             ((CustomColorPicker)controls[Controls.ColorPicker1]).ShowTransparent = false;
@@ -645,7 +645,7 @@ namespace Ixtelin.Synapse3.ElsaControls
                     {
                         controls[Controls.FirstColorStack].Visibility = Visibility.Visible;
                         controls[Controls.SecondColorStack].Visibility = Visibility.Visible;
-                        controls[Controls.DisplayCheckBox].Visibility = Visibility.Visible;
+                        controls[Controls.RandomColorCheckBox].Visibility = Visibility.Visible;
                         SetShowTransparentColorPickers(true, regionIndex);
                     }
 
@@ -654,7 +654,7 @@ namespace Ixtelin.Synapse3.ElsaControls
                     if ((effect != null) && (selectedEffects[regionIndex] == ((ComboBox)sender).SelectedValue.ToString()))
                     {
                         UpdateColorPickerList(effect, regionIndex);
-                        SetCheckedDisplayCheckBox(effect, effect.RandomColor, regionIndex);
+                        SetCheckedRandomColorCheckBox(effect, effect.RandomColor, regionIndex);
                     }
                     else
                     {
@@ -666,15 +666,15 @@ namespace Ixtelin.Synapse3.ElsaControls
                         effect.Colors.Add(ColorToRzColor(defaults.Breathing_Color1));
                         effect.Colors.Add(ColorToRzColor(defaults.Breathing_Color2));
                         UpdateColorPickerList(effect, regionIndex);
-                        SetCheckedDisplayCheckBox(effect, defaults.Breathing_IsRandom, regionIndex);
+                        SetCheckedRandomColorCheckBox(effect, defaults.Breathing_IsRandom, regionIndex);
                         // RandomColor follows the checkbox as it actually ended up, not the raw
                         // default.
-                        var getIsChecked = ((CheckBox)controls[Controls.DisplayCheckBox]).IsChecked;
+                        var getIsChecked = ((CheckBox)controls[Controls.RandomColorCheckBox]).IsChecked;
                         if (getIsChecked != null)
                             effect.RandomColor = getIsChecked.Value;
                     }
                     // With random color on, both pickers are disabled because they have no effect.
-                    SetEnabledColorPickers(!Convert.ToBoolean(((CheckBox)controls[Controls.DisplayCheckBox]).IsChecked), regionIndex);
+                    SetEnabledColorPickers(!Convert.ToBoolean(((CheckBox)controls[Controls.RandomColorCheckBox]).IsChecked), regionIndex);
                 }
                 else if (value == UtilityFunctions.GetLocalizedValue(EffectType.Static))
                 {
@@ -775,9 +775,9 @@ namespace Ixtelin.Synapse3.ElsaControls
                     if ((effect != null) && (selectedEffects[regionIndex] == ((ComboBox)sender).SelectedValue.ToString()))
                     {
                         UpdateColorPicker(effect, effect.Colors[0], regionIndex, 1);
-                        ((Slider)controls[Controls.DurationSlider]).ValueChanged -= ReactiveDurationSlider_ValueChanged;
+                        ((Slider)controls[Controls.DurationSlider]).ValueChanged -= DurationSlider_ValueChanged;
                         AssignValueDuration(effect.Duration, (Slider)controls[Controls.DurationSlider]);
-                        ((Slider)controls[Controls.DurationSlider]).ValueChanged += ReactiveDurationSlider_ValueChanged;
+                        ((Slider)controls[Controls.DurationSlider]).ValueChanged += DurationSlider_ValueChanged;
                     }
                     else
                     {
@@ -788,9 +788,9 @@ namespace Ixtelin.Synapse3.ElsaControls
                         effect.Colors.Clear();
                         effect.Colors.Add(new RzColor());
                         UpdateColorPicker(effect, defaults.Reactive_Color, regionIndex, 1);
-                        ((Slider)controls[Controls.DurationSlider]).ValueChanged -= ReactiveDurationSlider_ValueChanged;
+                        ((Slider)controls[Controls.DurationSlider]).ValueChanged -= DurationSlider_ValueChanged;
                         ((Slider)controls[Controls.DurationSlider]).Value = defaults.Reactive_Duration;
-                        ((Slider)controls[Controls.DurationSlider]).ValueChanged += ReactiveDurationSlider_ValueChanged;
+                        ((Slider)controls[Controls.DurationSlider]).ValueChanged += DurationSlider_ValueChanged;
                         AssignDuration(effect, ((Slider)controls[Controls.DurationSlider]).Value.ToString(CultureInfo.InvariantCulture));
                     }
                 }
@@ -799,17 +799,17 @@ namespace Ixtelin.Synapse3.ElsaControls
                     SetShowTransparentColorPickers(true, regionIndex);
                     controls[Controls.FirstColorStack].Visibility = Visibility.Visible;
                     controls[Controls.SecondColorStack].Visibility = Visibility.Visible;
-                    controls[Controls.DisplayCheckBox].Visibility = Visibility.Visible;
+                    controls[Controls.RandomColorCheckBox].Visibility = Visibility.Visible;
                     controls[Controls.SliderStack].Visibility = Visibility.Visible;
                     if ((effect != null) && (selectedEffects[regionIndex] == ((ComboBox)sender).SelectedValue.ToString()))
                     {
                         UpdateColorPickerList(effect, regionIndex);
-                        SetCheckedDisplayCheckBox(effect, effect.RandomColor, regionIndex);
+                        SetCheckedRandomColorCheckBox(effect, effect.RandomColor, regionIndex);
                         if (effect.RandomColor)
                             SetEnabledColorPickers(false, regionIndex);
-                        ((Slider)controls[Controls.DurationSlider]).ValueChanged -= ReactiveDurationSlider_ValueChanged;
+                        ((Slider)controls[Controls.DurationSlider]).ValueChanged -= DurationSlider_ValueChanged;
                         AssignValueDuration(effect.Duration, (Slider)controls[Controls.DurationSlider]);
-                        ((Slider)controls[Controls.DurationSlider]).ValueChanged += ReactiveDurationSlider_ValueChanged;
+                        ((Slider)controls[Controls.DurationSlider]).ValueChanged += DurationSlider_ValueChanged;
                     }
                     else
                     {
@@ -821,16 +821,16 @@ namespace Ixtelin.Synapse3.ElsaControls
                         effect.Colors.Add(ColorToRzColor(defaults.Starlight_Color1));
                         effect.Colors.Add(ColorToRzColor(defaults.Starlight_Color2));
                         UpdateColorPickerList(effect, regionIndex);
-                        ((Slider)controls[Controls.DurationSlider]).ValueChanged -= ReactiveDurationSlider_ValueChanged;
+                        ((Slider)controls[Controls.DurationSlider]).ValueChanged -= DurationSlider_ValueChanged;
                         ((Slider)controls[Controls.DurationSlider]).Value = defaults.Starlight_Duration;
-                        ((Slider)controls[Controls.DurationSlider]).ValueChanged += ReactiveDurationSlider_ValueChanged;
+                        ((Slider)controls[Controls.DurationSlider]).ValueChanged += DurationSlider_ValueChanged;
                         AssignDuration(effect, ((Slider)controls[Controls.DurationSlider]).Value.ToString(CultureInfo.InvariantCulture));
-                        SetCheckedDisplayCheckBox(effect, defaults.Starlight_IsRandom, regionIndex);
-                        var getIsChecked = ((CheckBox)controls[Controls.DisplayCheckBox]).IsChecked;
+                        SetCheckedRandomColorCheckBox(effect, defaults.Starlight_IsRandom, regionIndex);
+                        var getIsChecked = ((CheckBox)controls[Controls.RandomColorCheckBox]).IsChecked;
                         if (getIsChecked != null)
                             effect.RandomColor = getIsChecked.Value;
                     }
-                    SetEnabledColorPickers(!Convert.ToBoolean(((CheckBox)controls[Controls.DisplayCheckBox]).IsChecked), regionIndex);
+                    SetEnabledColorPickers(!Convert.ToBoolean(((CheckBox)controls[Controls.RandomColorCheckBox]).IsChecked), regionIndex);
                 }
                 else if (value == UtilityFunctions.GetLocalizedValue(EffectType.Wave))
                 {
@@ -944,10 +944,10 @@ namespace Ixtelin.Synapse3.ElsaControls
                         controls[Controls.ColorBoostStack].Visibility = Visibility.Visible;
                         if ((effect != null) && (selectedEffects[regionIndex] == ((ComboBox)sender).SelectedValue.ToString()))
                         {
-                            ((QuickSpinnerControl)controls[Controls.SpeedSpinner]).OnValueChanged -= SpeedSpinner_OnValueChanged;
-                            ((QuickSpinnerControl)controls[Controls.SpeedSpinner]).Value = effect.BoostLevel;
-                            ((QuickSpinnerControl)controls[Controls.SpeedSpinner]).OnValueChanged += SpeedSpinner_OnValueChanged;
-                            UpdateSpeedSpinner(effect, effect.BoostLevel, regionIndex);
+                            ((QuickSpinnerControl)controls[Controls.ColorBoostSpinner]).OnValueChanged -= ColorBoostSpinner_OnValueChanged;
+                            ((QuickSpinnerControl)controls[Controls.ColorBoostSpinner]).Value = effect.BoostLevel;
+                            ((QuickSpinnerControl)controls[Controls.ColorBoostSpinner]).OnValueChanged += ColorBoostSpinner_OnValueChanged;
+                            UpdateColorBoostSpinner(effect, effect.BoostLevel, regionIndex);
                         }
                         else
                         {
@@ -955,7 +955,7 @@ namespace Ixtelin.Synapse3.ElsaControls
                             {
                                 Effect = EffectType.AudioMeter.ToString().ToLower()
                             };
-                            UpdateSpeedSpinner(effect, defaults.Audio_ColorBoost, regionIndex);
+                            UpdateColorBoostSpinner(effect, defaults.Audio_ColorBoost, regionIndex);
                         }
                     }
                 }
@@ -1030,12 +1030,12 @@ namespace Ixtelin.Synapse3.ElsaControls
                 RzLogger.WriteLogs(string.Concat("Device Name: ", ApplicationSetting.GetApplicationSettingInstance().CurrentDevice.Name, Environment.NewLine, "Exception: ", Environment.NewLine, ex));
 
             }
-            IsSyncEffectEnabled();
+            UpdateSyncEffectEnabled();
             if (e != null)
                 e.Handled = true;
         }
 
-        private void BreathingColorPicker1_ColorChanged(object sender, CustomColorPicker.ColorSelectedEventArgs e)
+        private void ColorPicker1_ColorChanged(object sender, CustomColorPicker.ColorSelectedEventArgs e)
         {
             int regionIndex = GetRegionIndex((CustomColorPicker)sender);
             Contract.LightingEffectsLib.LightingEffects effect = regionEffects[regionIndex];
@@ -1048,7 +1048,7 @@ namespace Ixtelin.Synapse3.ElsaControls
             }
         }
 
-        private void BreathingColorPicker2_ColorChanged(object sender, CustomColorPicker.ColorSelectedEventArgs e)
+        private void ColorPicker2_ColorChanged(object sender, CustomColorPicker.ColorSelectedEventArgs e)
         {
             int regionIndex = GetRegionIndex((CustomColorPicker)sender);
             Contract.LightingEffectsLib.LightingEffects effect = regionEffects[regionIndex];
@@ -1100,9 +1100,9 @@ namespace Ixtelin.Synapse3.ElsaControls
             switch (pickerNumber)
             {
                 case 1:
-                    ((CustomColorPicker)controls[Controls.ColorPicker1]).ColorChanged -= BreathingColorPicker1_ColorChanged;
+                    ((CustomColorPicker)controls[Controls.ColorPicker1]).ColorChanged -= ColorPicker1_ColorChanged;
                     ((CustomColorPicker)controls[Controls.ColorPicker1]).Color = color;
-                    ((CustomColorPicker)controls[Controls.ColorPicker1]).ColorChanged += BreathingColorPicker1_ColorChanged;
+                    ((CustomColorPicker)controls[Controls.ColorPicker1]).ColorChanged += ColorPicker1_ColorChanged;
                     if (effect.Effect == "static")
                     {
                         defaults.Static_Color = color;
@@ -1129,9 +1129,9 @@ namespace Ixtelin.Synapse3.ElsaControls
                         effect.Colors[0].IsBlank = true;
                     break;
                 case 2:
-                    ((CustomColorPicker)controls[Controls.ColorPicker2]).ColorChanged -= BreathingColorPicker2_ColorChanged;
+                    ((CustomColorPicker)controls[Controls.ColorPicker2]).ColorChanged -= ColorPicker2_ColorChanged;
                     ((CustomColorPicker)controls[Controls.ColorPicker2]).Color = color;
-                    ((CustomColorPicker)controls[Controls.ColorPicker2]).ColorChanged += BreathingColorPicker2_ColorChanged;
+                    ((CustomColorPicker)controls[Controls.ColorPicker2]).ColorChanged += ColorPicker2_ColorChanged;
                     if (effect.Effect == "breathing")
                     {
                         defaults.Breathing_Color2 = color;
@@ -1198,7 +1198,7 @@ namespace Ixtelin.Synapse3.ElsaControls
             }
         }
 
-        private void ReactiveDurationSlider_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
+        private void DurationSlider_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
             int regionIndex = GetRegionIndex((Slider)sender);
             Contract.LightingEffectsLib.LightingEffects effect = regionEffects[regionIndex];
@@ -1313,27 +1313,27 @@ namespace Ixtelin.Synapse3.ElsaControls
             ((ToggleButton)controls[Controls.WheelToggle]).IsEnabled = true;
         }
 
-        private void DisplayCheckBox_Checked(object sender, RoutedEventArgs e)
+        private void RandomColorCheckBox_Checked(object sender, RoutedEventArgs e)
         {
             int regionIndex = GetRegionIndex((CheckBox)sender);
             Contract.LightingEffectsLib.LightingEffects effect = regionEffects[regionIndex];
 
             if (effect != null) 
             {
-                SetCheckedDisplayCheckBox(effect, true, regionIndex);
+                SetCheckedRandomColorCheckBox(effect, true, regionIndex);
                 effect.SetRegionIdByRegionIndex(regionIndex);
                 ClientSetEffect(effect, regionIndex);
             }
         }
 
-        private void DisplayCheckBox_Unchecked(object sender, RoutedEventArgs e)
+        private void RandomColorCheckBox_Unchecked(object sender, RoutedEventArgs e)
         {
             int regionIndex = GetRegionIndex((CheckBox)sender);
             Contract.LightingEffectsLib.LightingEffects effect = regionEffects[regionIndex];
 
             if (effect != null)
             {
-                SetCheckedDisplayCheckBox(effect, false, regionIndex);
+                SetCheckedRandomColorCheckBox(effect, false, regionIndex);
                 effect.SetRegionIdByRegionIndex(regionIndex);
                 ClientSetEffect(effect, regionIndex);
             }
@@ -1341,16 +1341,16 @@ namespace Ixtelin.Synapse3.ElsaControls
 
         /// <summary>
         /// Every checkbox handler is detached while IsChecked is set in code, so this doesn't
-        /// recurse through DisplayCheckBox_Checked or DisplayCheckBox_Unchecked.
+        /// recurse through RandomColorCheckBox_Checked or RandomColorCheckBox_Unchecked.
         /// </summary>
-        private void SetCheckedDisplayCheckBox(Contract.LightingEffectsLib.LightingEffects effect, bool isChecked, int regionIndex)
+        private void SetCheckedRandomColorCheckBox(Contract.LightingEffectsLib.LightingEffects effect, bool isChecked, int regionIndex)
         {
             var controls = controlDictionary.GetControlDictionary(regionIndex);
-            ((CheckBox)controls[Controls.DisplayCheckBox]).Checked -= DisplayCheckBox_Checked;
-            ((CheckBox)controls[Controls.DisplayCheckBox]).Unchecked -= DisplayCheckBox_Unchecked;
-            ((CheckBox)controls[Controls.DisplayCheckBox]).IsChecked = isChecked;
-            ((CheckBox)controls[Controls.DisplayCheckBox]).Checked += DisplayCheckBox_Checked;
-            ((CheckBox)controls[Controls.DisplayCheckBox]).Unchecked += DisplayCheckBox_Unchecked;
+            ((CheckBox)controls[Controls.RandomColorCheckBox]).Checked -= RandomColorCheckBox_Checked;
+            ((CheckBox)controls[Controls.RandomColorCheckBox]).Unchecked -= RandomColorCheckBox_Unchecked;
+            ((CheckBox)controls[Controls.RandomColorCheckBox]).IsChecked = isChecked;
+            ((CheckBox)controls[Controls.RandomColorCheckBox]).Checked += RandomColorCheckBox_Checked;
+            ((CheckBox)controls[Controls.RandomColorCheckBox]).Unchecked += RandomColorCheckBox_Unchecked;
             if (isChecked)
             {
                 SetEnabledColorPickers(false, regionIndex);
@@ -1477,7 +1477,7 @@ namespace Ixtelin.Synapse3.ElsaControls
             }
         }
 
-        private void SpeedSpinner_OnValueChanged(object sender, EventArgs e)
+        private void ColorBoostSpinner_OnValueChanged(object sender, EventArgs e)
         {
             int regionIndex = GetRegionIndex((QuickSpinnerControl)sender);
             var controls = controlDictionary.GetControlDictionary(regionIndex);
@@ -1487,7 +1487,7 @@ namespace Ixtelin.Synapse3.ElsaControls
             {
                 if (effect != null)
                 {
-                    UpdateSpeedSpinner(effect, ((QuickSpinnerControl)controls[Controls.SpeedSpinner]).Value, regionIndex);
+                    UpdateColorBoostSpinner(effect, ((QuickSpinnerControl)controls[Controls.ColorBoostSpinner]).Value, regionIndex);
                     effect.SetRegionIdByRegionIndex(regionIndex);
                     ClientSetEffect(effect, regionIndex);
                 }
@@ -1502,12 +1502,12 @@ namespace Ixtelin.Synapse3.ElsaControls
         /// The spinner's handler is detached so setting the value in code doesn't send the effect
         /// again. BoostLevel is a float, so the double value is narrowed.
         /// </summary>
-        private void UpdateSpeedSpinner(Contract.LightingEffectsLib.LightingEffects effect, double value, int regionIndex)
+        private void UpdateColorBoostSpinner(Contract.LightingEffectsLib.LightingEffects effect, double value, int regionIndex)
         {
             var controls = controlDictionary.GetControlDictionary(regionIndex);
-            ((QuickSpinnerControl)controls[Controls.SpeedSpinner]).OnValueChanged -= SpeedSpinner_OnValueChanged;
-            ((QuickSpinnerControl)controls[Controls.SpeedSpinner]).Value = value;
-            ((QuickSpinnerControl)controls[Controls.SpeedSpinner]).OnValueChanged += SpeedSpinner_OnValueChanged;
+            ((QuickSpinnerControl)controls[Controls.ColorBoostSpinner]).OnValueChanged -= ColorBoostSpinner_OnValueChanged;
+            ((QuickSpinnerControl)controls[Controls.ColorBoostSpinner]).Value = value;
+            ((QuickSpinnerControl)controls[Controls.ColorBoostSpinner]).OnValueChanged += ColorBoostSpinner_OnValueChanged;
             effect.BoostLevel = (float)value;
             defaults.Audio_ColorBoost = value;
             SaveUserDefaults();
@@ -1527,7 +1527,7 @@ namespace Ixtelin.Synapse3.ElsaControls
                 {Controls.ColorPicker1,ColorPicker1},
                 {Controls.SecondColorStack,SecondColorStack},
                 {Controls.ColorPicker2,ColorPicker2},
-                {Controls.DisplayCheckBox, DisplayCheckBox},
+                {Controls.RandomColorCheckBox, RandomColorCheckBox},
                 {Controls.WavesStack,WavesStack},
                 {Controls.WaveToggle,WaveToggle},
                 {Controls.SliderStack,SliderStack},
@@ -1535,7 +1535,7 @@ namespace Ixtelin.Synapse3.ElsaControls
                 {Controls.ScreenRegionStack,ScreenRegionStack},
                 {Controls.ListBoxSelectionPreset,ListBoxSelectionPreset},
                 {Controls.ColorBoostStack,ColorBoostStack},
-                {Controls.SpeedSpinner,SpeedSpinner},
+                {Controls.ColorBoostSpinner,ColorBoostSpinner},
                 {Controls.RainbowColorStack,RainbowColorStack},
                 {Controls.AudioMeterColorPicker,AudioMeterColorPicker},
                 {Controls.WheelStack,WheelStack},
@@ -1549,7 +1549,7 @@ namespace Ixtelin.Synapse3.ElsaControls
                 {Controls.ColorPicker1,ColorPickerP1},
                 {Controls.SecondColorStack,SecondColorStackP},
                 {Controls.ColorPicker2,ColorPickerP2},
-                {Controls.DisplayCheckBox, DisplayCheckBoxP},
+                {Controls.RandomColorCheckBox, RandomColorCheckBoxP},
                 {Controls.WavesStack,WavesStackP},
                 {Controls.WaveToggle,WaveToggleP},
                 {Controls.SliderStack,SliderStackP},
@@ -1557,7 +1557,7 @@ namespace Ixtelin.Synapse3.ElsaControls
                 {Controls.ScreenRegionStack,ScreenRegionStackP},
                 {Controls.ListBoxSelectionPreset,ListBoxSelectionPresetP},
                 {Controls.ColorBoostStack,ColorBoostStackP},
-                {Controls.SpeedSpinner,SpeedSpinnerP},
+                {Controls.ColorBoostSpinner,ColorBoostSpinnerP},
                 {Controls.RainbowColorStack,RainbowColorStackP},
                 {Controls.AudioMeterColorPicker,AudioMeterColorPickerP},
                 {Controls.WheelStack,WheelStackP},
@@ -1570,7 +1570,7 @@ namespace Ixtelin.Synapse3.ElsaControls
                 {Controls.ColorPicker1,ColorPickerF1},
                 {Controls.SecondColorStack,SecondColorStackF},
                 {Controls.ColorPicker2,ColorPickerF2},
-                {Controls.DisplayCheckBox, DisplayCheckBoxF},
+                {Controls.RandomColorCheckBox, RandomColorCheckBoxF},
                 {Controls.WavesStack,WavesStackF},
                 {Controls.WaveToggle,WaveToggleF},
                 {Controls.SliderStack,SliderStackF},
@@ -1578,7 +1578,7 @@ namespace Ixtelin.Synapse3.ElsaControls
                 {Controls.ScreenRegionStack,ScreenRegionStackF},
                 {Controls.ListBoxSelectionPreset,ListBoxSelectionPresetF},
                 {Controls.ColorBoostStack,ColorBoostStackF},
-                {Controls.SpeedSpinner,SpeedSpinnerF},
+                {Controls.ColorBoostSpinner,ColorBoostSpinnerF},
                 {Controls.RainbowColorStack,RainbowColorStackF},
                 {Controls.AudioMeterColorPicker,AudioMeterColorPickerF},
                 {Controls.WheelStack,WheelStackF},
