@@ -116,7 +116,7 @@ namespace Ixtelin.Synapse3.ElsaControls
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void MainWindow_MouseMove(object sender, System.Windows.Input.MouseEventArgs e)
+        private void FanPumpModeControl_PreviewMouseMove(object sender, System.Windows.Input.MouseEventArgs e)
         {
             // Every mouse move over the control is marked handled, so child elements never see
             // preview mouse moves.
@@ -146,10 +146,10 @@ namespace Ixtelin.Synapse3.ElsaControls
             // Bounds are clamped first and the neighbour rule second, so the neighbour's Y wins
             // when the two disagree.
             CheckBoundaries(ref points);
-            ValidatePoint1andPoint2(ref points);
+            ValidateAgainstPreviousPoint(ref points);
         }
 
-        private void ValidatePoint1andPoint2(ref Point points)
+        private void ValidateAgainstPreviousPoint(ref Point points)
         {
             // Point 0 has no predecessor, so it is only clamped by CheckBoundaries.
             if (movingPointIndex > 0)
