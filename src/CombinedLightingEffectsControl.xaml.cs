@@ -80,14 +80,14 @@ namespace Ixtelin.Synapse3.ElsaControls
             isFirstLoad = LightPacsCmb.Items.Count == 0;
             this.CheckIfAnyChromaAppRunning();
 
-            LightingEffectsControl controlctl = null;
+            LightingEffectsControl lightingEffectsControl = null;
 
             this.Dispatcher.Invoke(() =>
             {
-                controlctl = new LightingEffectsControl { DataContext = this.DataContext };
-                contentGrid.Content = controlctl;
+                lightingEffectsControl = new LightingEffectsControl { DataContext = this.DataContext };
+                contentGrid.Content = lightingEffectsControl;
             });
-            controlctl?.OnLoad();
+            lightingEffectsControl?.OnLoad();
 
             _deviceEventsClient = DeviceEventsClient.getInstance();
 
@@ -318,27 +318,27 @@ namespace Ixtelin.Synapse3.ElsaControls
         /// </summary>
         public String UpdateTranslations()
         {
-            string FormattedStringValue;
+            string formattedStringValue;
             if (ApplicationSetting.GetApplicationSettingInstance().CurrentCulture == "en-US")
             {
-                FormattedStringValue =
+                formattedStringValue =
                     ApplicationSetting.GetApplicationSettingInstance().EnglishDictionary.First(x => x.Key == "ChromaAppRunning")
                         .Value;
             }
             else
             {
-                FormattedStringValue =
+                formattedStringValue =
                     ApplicationSetting.GetApplicationSettingInstance().OthersDictionary.First(x => x.Key == "ChromaAppRunning")
                         .Value;
             }
-            return FormattedStringValue;
+            return formattedStringValue;
         }
 
-        private void OnQuickEffectsChangedChanged(Device arg1, Contract.LightingEffectsLib.LightingEffects arg2)
+        private void OnQuickEffectsChangedChanged(Device device, Contract.LightingEffectsLib.LightingEffects effectChanged)
         {
             // Events for other devices are ignored; a quick effect change on the current device
             // forces the panel back to quick mode.
-            if (arg1.Product_ID != ApplicationSetting._instance.CurrentDevice.Product_ID)
+            if (device.Product_ID != ApplicationSetting._instance.CurrentDevice.Product_ID)
             {
                 return;
             }
@@ -571,10 +571,10 @@ namespace Ixtelin.Synapse3.ElsaControls
             // first tab instead of switching plugins.
             if (dynamicVM.CurentPlugin.PluginCode.Equals(Constants.IXTELIN_CHROMABROADCASTER_MODULE,StringComparison.InvariantCultureIgnoreCase))
             {
-                var Host = new RzConfiguratorHost();
+                var host = new RzConfiguratorHost();
                 string baseDir = UtilityFunctions.GetBaseDirectoryPath();
-                Host.Initialize(baseDir);
-                var plugin = Host.GetPlugin(Constants.IXTELIN_CHROMABROADCASTER_MODULE);
+                host.Initialize(baseDir);
+                var plugin = host.GetPlugin(Constants.IXTELIN_CHROMABROADCASTER_MODULE);
                 if (plugin != null)
                 {
                     ((TabControl)((PluginBase)plugin).GetUiContent().Content).SelectedIndex = 0;

@@ -218,27 +218,27 @@ namespace Ixtelin.Synapse3.ElsaControls
         {
             try
             {
-                tagLASTINPUTINFO vLastInputInfo = new tagLASTINPUTINFO();
+                tagLASTINPUTINFO lastInputInfo = new tagLASTINPUTINFO();
                 // GetLastInputInfo requires cbSize to hold the struct size before the call, or the
                 // call fails and returns false.
-                vLastInputInfo.cbSize = (uint)Marshal.SizeOf(vLastInputInfo);
-                vLastInputInfo.dwTime = 0;
+                lastInputInfo.cbSize = (uint)Marshal.SizeOf(lastInputInfo);
+                lastInputInfo.dwTime = 0;
 
                 if (this.DataContext == null || objDevice == null) return;
-                if (GetLastInputInfo(ref vLastInputInfo) && dataContextSet)
+                if (GetLastInputInfo(ref lastInputInfo) && dataContextSet)
                 {
                     // Milliseconds since the last keyboard or mouse input, from the difference
                     // between the current tick count and the tick recorded by GetLastInputInfo.
                     // For example, 125000 here becomes 125 seconds after the division by 1000
                     // below.
-                    decimal dec = Environment.TickCount - vLastInputInfo.dwTime;
+                    decimal idleMilliseconds = Environment.TickCount - lastInputInfo.dwTime;
                     if (((DeviceLightingViewModel)this.DataContext).LightingModel.IsSwitchOffLightWhenIdle)
                     {
                         // SwitchOffMin is compared in seconds after multiplying by 60. With
                         // SwitchOffMin = 2, lights go off once idle time passes 120 seconds.
                         // isLightingOff == false makes this fire once per idle period rather than
                         // on every tick.
-                        if ((dec / 1000) > (((DeviceLightingViewModel)this.DataContext).LightingModel.SwitchOffMin * 60) && isLightingOff == false)
+                        if ((idleMilliseconds / 1000) > (((DeviceLightingViewModel)this.DataContext).LightingModel.SwitchOffMin * 60) && isLightingOff == false)
                         {
                             RzLogger.WriteLogs("RequestToBackend, " + objDevice.Name + ", Lighting, dispatcherTimer_Tick, isLightingOff=False");
                             RzLogger.FunctionExecutionTimeLog("RequestToBackend, " + objDevice.Name + ", Lighting, dispatcherTimer_Tick, isLightingOff=False");
@@ -252,7 +252,7 @@ namespace Ixtelin.Synapse3.ElsaControls
                             }
                             isLightingOff = true;
                         }
-                        else if ((dec / 1000) < (((DeviceLightingViewModel)this.DataContext).LightingModel.SwitchOffMin * 60) && isLightingOff == true)
+                        else if ((idleMilliseconds / 1000) < (((DeviceLightingViewModel)this.DataContext).LightingModel.SwitchOffMin * 60) && isLightingOff == true)
                         {
                             RzLogger.WriteLogs("RequestToBackend, " + objDevice.Name + ", Lighting, dispatcherTimer_Tick, isLightingOff=True");
                             RzLogger.FunctionExecutionTimeLog("RequestToBackend, " + objDevice.Name + ", Lighting, dispatcherTimer_Tick, isLightingOff=True");
@@ -323,10 +323,10 @@ namespace Ixtelin.Synapse3.ElsaControls
                             // be restored after the update.
                             _isUICall = false;
                             // IdleSlider is set here from the raw IdleStateValue, and
-                            // updateControlsBinding then sets it again to that value divided by 60.
+                            // UpdateControlsFromSettings then sets it again to that value divided by 60.
                             // For example, 300 becomes 5.
                             IdleSlider.Value = Convert.ToInt32(advanceLedGetter.IdleStateValue);
-                            updateControlsBinding();
+                            UpdateControlsFromSettings();
                             _isUICall = true;
                         });
                     }
@@ -347,7 +347,7 @@ namespace Ixtelin.Synapse3.ElsaControls
         /// Sets the check boxes and slider directly from the advanced settings. It does nothing
         /// when none have been fetched.
         /// </summary>
-        private void updateControlsBinding()
+        private void UpdateControlsFromSettings()
         {
             if (advanceLedGetter != null)
             {

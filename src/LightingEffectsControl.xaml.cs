@@ -93,24 +93,24 @@ namespace Ixtelin.Synapse3.ElsaControls
                 // and fan choices don't affect it.
                 Contract.LightingEffectsLib.LightingEffects effect = regionEffects[GlobalRegionIndex];
 
-                foreach (var x in ApplicationSetting.GetApplicationSettingInstance().PlugedDevices)
+                foreach (var device in ApplicationSetting.GetApplicationSettingInstance().PlugedDevices)
                 {
-                    var dev = new List<Device>();
-                    DeviceInstance ds = DeviceHelper.GetDeviceInstance(x);
-                    dev.Add(x);
-                    var plugInSupportedEffects = ds.SupportedEffects;
-                    var supportedEffects = LightingEffectsList.Instance().GetSupportedEffects(dev);
+                    var devices = new List<Device>();
+                    DeviceInstance instance = DeviceHelper.GetDeviceInstance(device);
+                    devices.Add(device);
+                    var plugInSupportedEffects = instance.SupportedEffects;
+                    var supportedEffects = LightingEffectsList.Instance().GetSupportedEffects(devices);
 
                     // A device's own plug-in effect list wins when it is non-empty; otherwise the
                     // library's list for that device is used.
                     var effectlist = plugInSupportedEffects.Any() ? plugInSupportedEffects : supportedEffects;
-                    if (ds.IsChromaEnabled && effect != null)
+                    if (instance.IsChromaEnabled && effect != null)
                     {
                         if (effectlist.Any(p => string.Equals(p, effect.Effect, StringComparison.CurrentCultureIgnoreCase)))
                         {
                             // A device with this product id is counted only when
                             // UtilityFunctions.IsConnectAppAvailable() returns true.
-                            if (x.Product_ID == 770 && !UtilityFunctions.IsConnectAppAvailable())
+                            if (device.Product_ID == 770 && !UtilityFunctions.IsConnectAppAvailable())
                             { continue; }
                             count++;
                         }
