@@ -586,10 +586,10 @@ namespace Ixtelin.Synapse3.ElsaControls
         private void IdleSlider_PreviewMouseWheel(object sender, System.Windows.Input.MouseWheelEventArgs e)
         {
             // Marking the wheel event handled keeps the slider's default wheel step from also
-            // applying. e.Delta / 120 is integer division, so one standard notch moves the value
-            // by 1 and smaller deltas move it by 0.
+            // applying. The division is an integer one, so one standard notch moves the value by 1
+            // and smaller deltas move it by 0.
             e.Handled = true;
-            ((Slider)sender).Value = ((Slider)sender).Value + e.Delta / 120;
+            ((Slider)sender).Value = ((Slider)sender).Value + e.Delta / System.Windows.Input.Mouse.MouseWheelDeltaForOneLine;
         }
 
         /// <summary>

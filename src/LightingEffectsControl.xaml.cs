@@ -1595,7 +1595,7 @@ namespace Ixtelin.Synapse3.ElsaControls
         /// Maps any control in the panel to its region by walking up to the nearest Grid whose Tag
         /// is set. The XAML tags the three Grids "-1", "0" and "1", matching GlobalRegionIndex,
         /// PumpRegionIndex and FanRegionIndex. If neither a tagged Grid nor a tagged StackPanel is
-        /// found, the control is treated as global (-1).
+        /// found, the control is treated as global.
         /// </summary>
         private int GetRegionIndex<T>(T sender) where T : DependencyObject
         {
@@ -1611,7 +1611,7 @@ namespace Ixtelin.Synapse3.ElsaControls
             {
                 return Convert.ToInt32(stackBarParent.Tag);
             }
-            return -1;
+            return GlobalRegionIndex;
         }
 
         /// <summary>
